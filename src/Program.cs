@@ -1,0 +1,19 @@
+namespace SOLVEBEX
+{
+    /// <summary>
+    /// Creates the game, runs its loop, and disposes of it when Run returns.
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            using (Game1 game = new Game1())
+            {
+                game.Run();
+            }
+        }
+    }
+}
