@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using SOLVEBEX.Sound;
-using SOLVEBEX.Physics;
 
 
 namespace SOLVEBEX.EntityTypes

@@ -3,11 +3,7 @@ using Microsoft.Xna.Framework;
 using SpriteSheetRuntime;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using SOLVEBEX.CollisionObject;
 using XMLDataTypes;
-using XMLData.EntityInformation;
-using XMLData.ComponentData;
-using SOLVEBEX.Other;
 using SOLVEBEX.Sound;
 
 namespace SOLVEBEX.EntityTypes

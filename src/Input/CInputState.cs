@@ -114,7 +114,7 @@ namespace SOLVEBEX.Input
         /// True on the frame a key goes from down to up, so holding a key never triggers this until
         /// it is let go.
         /// </summary>
-        public bool HasKeyBeenPressedAndReleased(Keys key, PlayerIndex? player_index)
+        public bool HasKeyBeenPressedAndReleased(Keys key, PlayerIndex? player_index = null)
         {
             if (player_index.HasValue)
             {
@@ -170,7 +170,7 @@ namespace SOLVEBEX.Input
         /// <summary>
         /// Falling-edge test: down last frame, up this frame.
         /// </summary>
-        public bool HasButtonBeenPressedAndReleased(Buttons button, PlayerIndex? player_index)
+        public bool HasButtonBeenPressedAndReleased(Buttons button, PlayerIndex? player_index = null)
         {
             if (player_index.HasValue)
             {
@@ -200,7 +200,7 @@ namespace SOLVEBEX.Input
         /// Pause fires on release, not press, so one tap gives exactly one true result for as many
         /// frames as keys or buttons changed together.
         /// </summary>
-        public bool IsPauseGame(PlayerIndex? player_index)
+        public bool IsPauseGame(PlayerIndex? player_index = null)
         {
             if (player_index.HasValue)
             {
