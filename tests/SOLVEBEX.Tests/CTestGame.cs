@@ -108,6 +108,9 @@ namespace SOLVEBEX.Tests
             m_Keys.Clear();
             Game.Dispose();
             Game1.Instance = null;
+            // Disposing a game shuts OpenAL down; the next game in this process starts it again.
+            FieldInfo sound_state = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            sound_state.SetValue(null, Enum.ToObject(sound_state.FieldType, 0));
         }
     }
 }
