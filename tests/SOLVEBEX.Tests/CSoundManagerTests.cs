@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using System.Reflection;
@@ -14,12 +15,17 @@ namespace SOLVEBEX.Tests
     {
         private static readonly string[] CUES = { "Menu", "DeadWind", "Footstep", "PickupMemory", "Ouch", "Crack", "Thump", "ThumpSolid", "ElectricHum", "Zap" };
 
-        private static IList ActiveSounds(CSoundManager manager)
+        public static IList ActiveSounds(CSoundManager manager)
         {
             return (IList)typeof(CSoundManager).GetField("m_ActiveSounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
         }
 
-        private static Cue CueOf(object sound_info)
+        public static IEnumerable<string> ActiveCueNames()
+        {
+            return ActiveSounds(CSoundManager.Instance).Cast<object>().Select(info => CueOf(info).Name);
+        }
+
+        public static Cue CueOf(object sound_info)
         {
             return (Cue)sound_info.GetType().GetField("m_Cue").GetValue(sound_info);
         }

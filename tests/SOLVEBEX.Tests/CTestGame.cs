@@ -16,7 +16,7 @@ namespace SOLVEBEX.Tests
     /// Runs the real Game1 frame by frame, with keys held and let go as a player would, and its
     /// saves in a folder of its own.
     /// </summary>
-    public sealed class CTestGame : IDisposable
+    internal sealed class CTestGame : IDisposable
     {
         public Game1 Game;
         public string SaveFolder;
@@ -76,9 +76,41 @@ namespace SOLVEBEX.Tests
             Frames(2);
         }
 
+        public CPlayer Player
+        {
+            get { return Field<CPlayer>(Game, "m_Player"); }
+        }
+
+        public float Health
+        {
+            get { return Field<float>(Player, "m_PlayerHealth"); }
+        }
+
+        /// <summary>
+        /// Puts the player at a place of the level, then lets it settle there.
+        /// </summary>
+        public void PutPlayerAt(float x, float y, int frames = 10)
+        {
+            Player.StartPlayer(new Vector2(x, y));
+            Frames(frames);
+        }
+
+        public static object Get(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (field != null)
+                {
+                    return field.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(name);
+        }
+
         public T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return (T)Get(owner, name);
         }
 
         public string MenuState
