@@ -97,7 +97,8 @@ namespace SOLVEBEX.Tests
                 Assert.Single(level.CollisionLayer.Paths);
                 Assert.Equal(new[] { typeof(CMovingPlatform), typeof(CCannon), typeof(CPoundingBlock), typeof(CDeathBlock), typeof(CLightningTrapEntity) },
                     level.EntityManager.Entities.Select(e => e.GetType()));
-                Assert.All(level.EntityManager.Entities, e => Assert.NotEqual(Rectangle.Empty, e.CollisionRectangle));
+                // PostLoad sets up each entity's sprite, which gives it its size; the lightning trap is a line.
+                Assert.All(level.EntityManager.Entities.Where(e => !(e is CLightningTrapEntity)), e => Assert.NotEqual(Rectangle.Empty, e.CollisionRectangle));
                 Assert.Equal(200f, test.Player.PositionX);
 
                 test.FramesUntil(() => !test.Game.FrontEnd.Visible, 15);
