@@ -138,11 +138,13 @@ namespace SOLVEBEX.Tests
         public void Dispose()
         {
             m_Keys.Clear();
-            Game.Dispose();
-            Game1.Instance = null;
-            // Disposing a game shuts OpenAL down; the next game in this process starts it again.
+            // A disposed game shuts OpenAL down for the process; the next games keep using it.
             FieldInfo sound_state = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            sound_state.SetValue(null, Enum.ToObject(sound_state.FieldType, 0));
+            object state = sound_state.GetValue(null);
+            sound_state.SetValue(null, Enum.Parse(sound_state.FieldType, "NotInitialized"));
+            Game.Dispose();
+            sound_state.SetValue(null, state);
+            Game1.Instance = null;
         }
     }
 }
