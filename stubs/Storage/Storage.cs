@@ -3,7 +3,6 @@
 // folder (XDG_DATA_HOME or ~/.local/share on Linux), in a folder named after the game.
 using System;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 
 namespace Microsoft.Xna.Framework.Storage

@@ -19,23 +19,20 @@ namespace SOLVEBEX.Tests
     internal sealed class CTestGame : IDisposable
     {
         public Game1 Game;
-        public string SaveFolder;
         private List<Keys> m_Keys;
 
         public CTestGame()
         {
-            SaveFolder = UseFreshSaveFolder();
+            UseFreshSaveFolder();
             Game = new Game1();
             Game.RunOneFrame();
             m_Keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             m_Keys.Clear();
         }
 
-        public static string UseFreshSaveFolder()
+        public static void UseFreshSaveFolder()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "solvebex-tests-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
-            return folder;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "solvebex-tests-" + Guid.NewGuid().ToString("N")));
         }
 
         public void Frames(int count)
