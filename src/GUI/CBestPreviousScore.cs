@@ -92,7 +92,7 @@ namespace SOLVEBEX.GUI
                 m_Text.Add(text);
                 y += text.StringDimensions.Y + lines_spacing;
 
-                text = new CSpriteText(Game1.Instance.TitleFont, "Age: " + Game1.Instance.PlayerAge.GetTextForAge(data.m_Age), new Vector2(32.0f, y));
+                text = new CSpriteText(Game1.Instance.TitleFont, Game1.Instance.PlayerAge.GetTextForAge(data.m_Age), new Vector2(32.0f, y));
                 text.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.LEFT_ALIGN;
                 text.VerticalAlignment = CSpriteText.VerticalAlignmentType.CENTRAL;
                 text.Scale = fScaling;

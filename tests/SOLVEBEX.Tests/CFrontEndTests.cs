@@ -104,7 +104,10 @@ namespace SOLVEBEX.Tests
                 test.FramesUntil(() => !test.Game.FrontEnd.Visible, 15);
                 Assert.Equal(test.Player.PositionX, test.Field<CGameCamera>(test.Game, "m_GameCamera").Position.X);
                 Assert.StartsWith("Arrow Keys", test.Field<string>(test.Game.MessageManager, "m_Message"));
-                Assert.True(test.Field<CBestPreviousScore>(test.Game, "m_BestPreviousScore").IsVisible);
+                CBestPreviousScore best_score = test.Field<CBestPreviousScore>(test.Game, "m_BestPreviousScore");
+                Assert.True(best_score.IsVisible);
+                Assert.Equal(new[] { "Best Score For This Life", "Score: 7", "Age: 12 years old." },
+                    test.Field<List<CSpriteText>>(best_score, "m_Text").Select(t => t.Text));
             }
         }
 
