@@ -34,6 +34,11 @@ namespace Microsoft.Xna.Framework.Storage
         /// </summary>
         public static IAsyncResult BeginShowSelector(PlayerIndex player, AsyncCallback callback, object state)
         {
+            return Complete(state, callback);
+        }
+
+        private static IAsyncResult Complete(object state, AsyncCallback callback)
+        {
             IAsyncResult result = new CCompletedAsyncResult(state);
             if (callback != null)
             {
@@ -54,12 +59,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public IAsyncResult BeginOpenContainer(string display_name, AsyncCallback callback, object state)
         {
-            IAsyncResult result = new CCompletedAsyncResult(display_name);
-            if (callback != null)
-            {
-                callback(result);
-            }
-            return result;
+            return Complete(display_name, callback);
         }
 
         public StorageContainer EndOpenContainer(IAsyncResult result)
