@@ -398,6 +398,10 @@ namespace SOLVEBEX
 
 									// set the path test to succeed
 									is_on_a_path = true;
+
+									// the first path that qualifies takes over; the block index
+									// is gone, so no later path can be tested against it
+									break;
 								}
 							}
 
@@ -486,11 +490,9 @@ namespace SOLVEBEX
 											float old_y = current_level.CollisionLayer.Paths[m_PathIndex].GetInterpolatedY(
 												current_level.CollisionLayer.Paths[m_PathIndex].GetSectionContainingX(PositionX), PositionX);
 
-											// For a cached crossing the switch happens when the
-											// other path is at or above the current one (smaller
-											// or equal Y). The uncached branch below switches only
-											// when the other path is lower (larger Y), so the two
-											// branches use opposite criteria.
+											// The switch happens when the other path is at or
+											// above the current one (smaller or equal Y), as when
+											// the crossing is first found below.
 											if (new_y <= old_y)
 											{
 												PositionY = new_y;
@@ -529,7 +531,7 @@ namespace SOLVEBEX
 													float new_y = path.GetInterpolatedY(to_path_section, PositionX);
 													float old_y = current_level.CollisionLayer.Paths[m_PathIndex].GetInterpolatedY(from_path_section, PositionX);
 
-													if (new_y > old_y)
+													if (new_y <= old_y)
 													{
 														PositionY = new_y;
 														m_PathIndex = rectangle_index;

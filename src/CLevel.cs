@@ -89,10 +89,11 @@ namespace SOLVEBEX
 
              if (File.Exists(path))
              {
+                 FileStream input_stream = null;
                  try
                  {
                      XmlSerializer deserializer = new XmlSerializer(typeof(CLevel));
-                     FileStream input_stream = File.Open(path, FileMode.Open);
+                     input_stream = File.Open(path, FileMode.Open);
                      XmlReaderSettings reader_settings = new XmlReaderSettings();
                      // DTDs are ignored and no resolver is set, so level files cannot pull in
                      // external entities.
@@ -106,13 +107,17 @@ namespace SOLVEBEX
 					 level.LevelPath = path;
 
                      level.EntityManager.PostLoad(level);
-                     input_stream.Close();
                  }
                  catch (Exception e)
                  {
-                     // If deserialising throws after the stream opened, the close below is skipped
-                     // and the stream stays open until collected.
                      Utils.DumpException(e);
+                 }
+                 finally
+                 {
+                     if (input_stream != null)
+                     {
+                         input_stream.Close();
+                     }
                  }
              }
 

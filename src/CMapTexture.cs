@@ -73,7 +73,7 @@ namespace SOLVEBEX
             SourceRectangleDead = dead_source_rect;
 
             m_Position = position;
-            m_Depth = 0;
+            m_Depth = depth;
             m_Rotation = 0f;
             m_Scale = new Vector2(1, 1);
             m_Origin = new Vector2(source_rect.Width / 2.0f, source_rect.Height / 2.0f);

@@ -51,6 +51,11 @@ namespace SOLVEBEX
 
         // Collision detection
         private int m_CollisionRadius;
+        public int CollisionRadius
+        {
+            get { return m_CollisionRadius; }
+            set { m_CollisionRadius = value; }
+        }
 
         // center of the sprite.
         public Vector2 Center
@@ -132,8 +137,7 @@ namespace SOLVEBEX
 
         public CSprite(Vector2 location, Texture2D texture, Rectangle initial_frame, Vector2 velocity, int depth = 0)
         {
-            // The depth argument is ignored here and depth is always set to 0.
-            m_Depth = 0;
+            m_Depth = depth;
             m_Position = location;
             Texture = texture;
             m_BasicMotionController.Velocity = velocity;
@@ -152,8 +156,6 @@ namespace SOLVEBEX
 
         public bool IsCircleColliding(Vector2 other_center, float other_radius)
         {
-            // m_CollisionRadius is never set in this class, so it stays 0 and only other_radius
-            // counts.
             if (Vector2.Distance(this.Center, other_center) < m_CollisionRadius + other_radius)
                 return true;
             return false;

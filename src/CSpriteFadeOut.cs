@@ -140,6 +140,11 @@ namespace SOLVEBEX
                 }
 
                 UpdateAlpha(CurAlpha, out m_CurAlpha, temp);
+                // A step that passes the target stops on it.
+                if ((ToAlpha < FromAlpha && CurAlpha < ToAlpha) || (ToAlpha > FromAlpha && CurAlpha > ToAlpha))
+                {
+                    CurAlpha = ToAlpha;
+                }
 
                 // The start time is reset only once a whole step has been applied, so fractions
                 // build up over short frames instead of being lost.

@@ -244,8 +244,8 @@ namespace SOLVEBEX
                 // target and never overshoots; e.g. 2.5 s into a 5 s move puts it halfway.
                 time_diff = MathHelper.Clamp((float)time_diff, 0, PositionChangeTotalTime);
 
-                // Do the lerp
-                Position = Vector2.Lerp(InitialMovementPosition, TargetPosition, (float)time_diff / PositionChangeTotalTime);
+                // Do the lerp; a move that takes no time lands at once
+                Position = PositionChangeTotalTime > 0 ? Vector2.Lerp(InitialMovementPosition, TargetPosition, (float)time_diff / PositionChangeTotalTime) : TargetPosition;
             }
         }
 
@@ -279,11 +279,9 @@ namespace SOLVEBEX
 
 				foreach (string word in wordArray)
 				{
-					// Vector length rather than X width is compared, so tall multi-line text can
-					// wrap sooner than its width alone would suggest.
-					if (Font.MeasureString(line + word).Length() > (padding))
+					// A word too wide for an empty line stays on it, with no empty line before it.
+					if (line.Length > 0 && Font.MeasureString(line + word).X > (padding))
 					{
-						// When the very first word is too wide, this adds an empty leading line.
 						returnString = returnString + line + '\n';
 						line = string.Empty;
 					}

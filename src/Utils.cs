@@ -96,7 +96,7 @@ namespace SOLVEBEX
                 c, angle,
                 new Vector2(0.0f, linewidth / 2),
                 new Vector2(edge.Length(), 1),
-                SpriteEffects.None, 0.0f);
+                SpriteEffects.None, depth);
         }
 
         public static void DrawLine(SpriteBatch sprite_batch, Vector2 startpos, Vector2 endpos, Color c, int linewidth, float depth = 0.0f)

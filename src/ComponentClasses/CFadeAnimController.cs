@@ -46,6 +46,8 @@ namespace SOLVEBEX.ComponentClasses
             {
                 if (value >= 0 && value <= 255)
                     m_ToAlpha = value;
+                // A new target times its fade from the next HandleFading call.
+                m_TimeStartedFading = -1;
             }
         }
         public byte CurAlpha
@@ -139,6 +141,11 @@ namespace SOLVEBEX.ComponentClasses
                                 alpha_change *= -1;
                             }
                             this.UpdateAlpha(CurAlpha, out m_CurAlpha, alpha_change);
+                            // A step that passes the target stops on it.
+                            if ((ToAlpha < FromAlpha && CurAlpha < ToAlpha) || (ToAlpha > FromAlpha && CurAlpha > ToAlpha))
+                            {
+                                CurAlpha = ToAlpha;
+                            }
                             if (alpha_change != 0)
                             {
                                 // The start time moves only when alpha actually changed, so
@@ -175,7 +182,7 @@ namespace SOLVEBEX.ComponentClasses
         }
 
         /// <summary>
-        /// Sets From and Cur to initial_value; the fade timer is not reset here.
+        /// Sets From and Cur to initial_value; setting the target restarts the fade timer.
         /// </summary>
         public void StartFading(byte initial_value, byte target_value, FadeType fade_type, float ratio_change_per_second = .1f)
         {

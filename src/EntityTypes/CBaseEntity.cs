@@ -311,8 +311,9 @@ namespace SOLVEBEX.EntityTypes
 
             SetupTexturesFromSpritesheetData();
             
-            // Moves the cannon so the placement point becomes its centre. The sprites were built
-            // at the old position, so they are moved by the same amount.
+            // Moves the cannon so the placement point becomes its centre. The sprites and the
+            // collision rectangle were built at the old position, so they are moved by the same
+            // amount.
             Vector2 pos = mouse_pos;
             int y_offset = m_BaseSprite.BoundingBoxRect.Height / 2;
             int x_offset = m_BaseSprite.BoundingBoxRect.Width / 2;
@@ -321,6 +322,7 @@ namespace SOLVEBEX.EntityTypes
             Position = pos;
             m_BaseSprite.Move(-x_offset, -y_offset);
             m_BarrelSprite.Move(-x_offset, -y_offset);
+            m_BasicCollisionRect.Offset(-x_offset, -y_offset);
         }
 
 		public CCannon(Vector2 position, string sprite_sheet_path, string base_path, string barrel_path, string cannon_ball_path, float barrel_rotation_in_degrees, float period_between_shots, float velocity_in_pixels_per_second)

@@ -168,7 +168,8 @@ namespace SOLVEBEX.EntityTypes
         }
 
         /// <summary>
-        /// Every removal, including timeout and level load, plays the crack and spawns fragments.
+        /// Every removal, including timeout and level load, plays the crack and spawns fragments
+        /// where the ball has a sprite.
         /// </summary>
         public override void RemoveSelf()
         {
@@ -176,12 +177,12 @@ namespace SOLVEBEX.EntityTypes
 
             CSoundManager.PlayCueStaticAtPosition("Crack", Position, true, false);
 
-            for (int i = 0; i < 4; i++)
+            // A ball with no sprite has nothing to break into.
+            for (int i = 0; m_Sprite != null && i < 4; i++)
             {
                 // Four fragments a quarter turn apart plus a random offset, each scaled by random
                 // x and y up to 10.
                 Vector2 projectile_velocity = Utils.ConvertRadiansToVector(MathHelper.PiOver4 * i + Rand.GetRandomFloat(0.0f, MathHelper.Pi)) * new Vector2(Rand.GetRandomFloat(-10f, 10f), Rand.GetRandomFloat(-10f, 10f));
-                // Uses m_Sprite.Rotation, so this needs a sprite to exist.
                 CProjectileFragment new_projectile = new CProjectileFragment( m_SpriteSheet, m_Texture, Position, i, projectile_velocity, m_Sprite.Rotation);
                 Game1.Instance.CurrentLevel.EntityManager.AddEntity(new_projectile);
             }

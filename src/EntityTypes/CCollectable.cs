@@ -145,10 +145,11 @@ namespace SOLVEBEX.EntityTypes
                     if (Position != m_PositionCreated)
                     {
                         vecToPlayer = (Position - m_PositionCreated);
+                        float distance = vecToPlayer.Length();
                         vecToPlayer.Normalize();
-                        // Returns at 0.7 units per step with no snap to the spawn point, so it can
-                        // overshoot and jitter around it instead of landing exactly.
-                        vecToPlayer *= 0.7f;
+                        // Returns at 0.7 units per step, the last step shortened to land on the
+                        // spawn point.
+                        vecToPlayer *= System.Math.Min(0.7f, distance);
 
                         Position -= vecToPlayer;
                         m_Sprite.Position -= vecToPlayer;

@@ -288,10 +288,12 @@ namespace SOLVEBEX.EntityTypes
                     // Only play a sound if we are close to another block, ie: close to switching places as we never intersect the other block
                     foreach(Rectangle rect in m_IntersectingBlocks)
                     {
-                        // The sound plays once for every cached tile the block overlaps, so
-                        // touching two tiles plays it twice.
+                        // One thump however many cached tiles the block overlaps.
                         if (CollisionRectangle.Intersects(rect))
+                        {
                             CSoundManager.PlayCueStaticAtPosition("ThumpSolid", m_MotionController.GetCurrentPosition(), true, false);
+                            break;
+                        }
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace SOLVEBEX.GUI
 
             // Modes can share a size with different formats or refresh rates, so the Contains
             // check keeps each width and height pair once. If no mode is at least 1280x720 the
-            // list stays empty and later indexing into it throws.
+            // current size is the only one offered.
             foreach (DisplayMode mode in GraphicsAdapter.DefaultAdapter.SupportedDisplayModes) 
             {
                 if ((mode.Height >= MIN_HEIGHT) && (mode.Width >= MIN_WIDTH))
@@ -105,6 +105,10 @@ namespace SOLVEBEX.GUI
 
             }
 
+            if (m_AvailableScreenSizes.Count == 0)
+            {
+                m_AvailableScreenSizes.Add(new Point(Game1.Instance.GraphicsDeviceManager.PreferredBackBufferWidth, Game1.Instance.GraphicsDeviceManager.PreferredBackBufferHeight));
+            }
         }
 
 

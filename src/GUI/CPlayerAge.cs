@@ -88,14 +88,14 @@ namespace SOLVEBEX.GUI
             retval += whole_number.ToString() + " years";
 
             // Under 10 years the months are counted up in twelfths, so 2.3 gives "2 years and 4
-            // months"; a leftover above 11/12 adds no month text.
+            // months" and 2.95 gives "2 years and 12 months".
             if (age < 10)
             {
                 retval += " and ";
 
                 float left = age - (float)whole_number;
                 float cur_month = 0;
-                for (int i = 0; i < 12; i++)
+                for (int i = 0; i <= 12; i++)
                 {
                     if (left <= cur_month)
                     {

@@ -78,6 +78,7 @@ namespace SOLVEBEX.GUI
             m_Message = message_text;
             m_DisplayTime = display_time;
             m_TimeBeenDisplaying = 0.0;
+            m_Fading = false;
 
             Vector2 screenDimensions = Game1.GetWindowDimensions();
             m_MessageText = new CSpriteText(Game1.Instance.TitleFont, m_Message, new Vector2(screenDimensions.X / 2.0f, screenDimensions.Y - 16.0f));

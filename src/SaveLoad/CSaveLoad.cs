@@ -73,10 +73,10 @@ namespace SOLVEBEX.SaveLoad
             m_StorageDevice = null;
             // Current screen settings are copied in first so they are part of the save.
             this.UpdateGraphicsData();
-            StorageDevice.BeginShowSelector(new Microsoft.Xna.Framework.PlayerIndex(), new AsyncCallback(this.SaveToDevice), null);
-            // The flag is set after the selector starts; it clears only once a connected device
-            // has been written to.
+            // The flag is set before the selector starts, as its callback may run at once and
+            // clear it.
             m_IsSaving = true;
+            StorageDevice.BeginShowSelector(new Microsoft.Xna.Framework.PlayerIndex(), new AsyncCallback(this.SaveToDevice), null);
         }
 
         public void UpdateGraphicsData()
@@ -110,8 +110,9 @@ namespace SOLVEBEX.SaveLoad
                 container.Dispose();
 
                 result.AsyncWaitHandle.Close();
-                m_IsSaving = false;
             }
+            // Cleared also when the selector was cancelled or the device is gone.
+            m_IsSaving = false;
         }
 
         public void LoadGame()
@@ -129,6 +130,12 @@ namespace SOLVEBEX.SaveLoad
         void LoadFromDevice(IAsyncResult result)
         {
             m_StorageDevice = StorageDevice.EndShowSelector(result);
+            // A cancelled selector gives no device, and the defaults stay in place.
+            if (m_StorageDevice == null || !m_StorageDevice.IsConnected)
+            {
+                m_IsLoading = false;
+                return;
+            }
             IAsyncResult nested_result = m_StorageDevice.BeginOpenContainer(SAVE_FOLDER_NAME, null, null);
             result.AsyncWaitHandle.WaitOne();
             StorageContainer container = m_StorageDevice.EndOpenContainer(nested_result);
@@ -142,14 +149,24 @@ namespace SOLVEBEX.SaveLoad
                 // DTDs and external entity resolution are turned off while reading the save file.
                 settings.DtdProcessing = DtdProcessing.Prohibit;
                 settings.XmlResolver = null;
-                // A successful read replaces all save data, including scores and screen settings.
-                m_SaveData = (CSaveData)(x.Deserialize(XmlReader.Create(file, settings)));
-                file.Close();
-                container.Dispose();
+                try
+                {
+                    // A successful read replaces all save data, including scores and screen settings.
+                    m_SaveData = (CSaveData)(x.Deserialize(XmlReader.Create(file, settings)));
+                }
+                catch (InvalidOperationException)
+                {
+                    // A save that cannot be read leaves the defaults in place.
+                }
+                finally
+                {
+                    file.Close();
+                }
             }
+            container.Dispose();
 
             // Cleared whether or not a save file existed, leaving defaults in place when none is
-            // found.
+            // found or it cannot be read.
             m_IsLoading = false;
         }
 

@@ -109,6 +109,7 @@ namespace SOLVEBEX.Tests
                 Assert.Equal(MathHelper.PiOver2, cannon.BarrelRotation, 4);
                 Assert.Equal(0.3f, cannon.CannonBallDamage);
                 Assert.Equal(new Vector2(468, 268), cannon.Position);
+                Assert.Equal(Rectangle.Union(test.Field<CSprite>(cannon, "m_BaseSprite").BoundingBoxRect, test.Field<CSprite>(cannon, "m_BarrelSprite").BoundingBoxRect), cannon.CollisionRectangle);
 
                 CEditorMovingPlatformType platform_data = new CEditorMovingPlatformType { SpriteSheetPath = SHEET, TextureName = "platform", TargetPositionChange = new Vector2(100, 0), MotionTransitionTimePer100Pixels = 2f, MotionPauseTime = 0.5f };
                 CMovingPlatform platform = new CMovingPlatform(ref position, ref platform_data);
@@ -137,6 +138,9 @@ namespace SOLVEBEX.Tests
                 CLightningVisibilityTiming timing = Assert.Single(trap.m_DisplayTiming);
                 Assert.False(timing.m_Visible);
                 Assert.Equal(2f, timing.m_DisplayPeriodInSeconds);
+
+                Rectangle tile = new Rectangle(0, 0, 64, 32);
+                Assert.Equal(1f, new CMapTexture("tiles", tile, tile, ref position, 1).m_Depth);
             }
         }
     }

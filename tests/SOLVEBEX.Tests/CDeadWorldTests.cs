@@ -83,6 +83,8 @@ namespace SOLVEBEX.Tests
 
                 test.Frames(250);
                 test.Tap(Keys.Space);
+                CSpriteText end_message = test.Field<CSpriteText>(test.Field<CEndMessageScreen>(test.Game, "m_EndScreen"), "m_MessageText");
+                Assert.InRange(end_message.CurAlpha, 1, 254);
                 test.FramesUntil(() => test.Game.CurrentGameState == Game1.GameState.PLAYING, 5);
                 Assert.False(test.Game.IsWorldDead);
                 Assert.Equal(0, test.Game.CollectablesCounter.Score);

@@ -32,6 +32,7 @@ namespace SOLVEBEX.Tests
                 test.FramesUntil(() => projectiles.Any(p => p is CCannonBall), 3);
                 test.FramesUntil(() => test.Health < 1.0f, 2);
                 test.FramesUntil(() => projectiles.Any(p => p is CProjectileFragment), 1);
+                new CCannonBall().RemoveSelf();
             }
         }
 

@@ -64,6 +64,44 @@ namespace SOLVEBEX.Tests
             }
         }
 
+        internal static CPath AddPath(CTestGame test, params float[] x_y)
+        {
+            CPath path = new CPath();
+            for (int i = 0; i < x_y.Length; i += 2)
+            {
+                path.m_Points.Add(new Vector2(x_y[i], x_y[i + 1]));
+            }
+            test.Game.CurrentLevel.CollisionLayer.Paths.Add(path);
+            return path;
+        }
+
+        [Fact]
+        public void PathsJustAboveABlockAndAtACrossingTakeThePlayerOnTheUpperOne()
+        {
+            using (CTestGame test = InFirstLevel())
+            {
+                test.PutPlayerAt(300, 590);
+                AddPath(test, 100, 598, 500, 598);
+                AddPath(test, 250, 597, 350, 597);
+                test.Frames(1);
+                Assert.Equal(1, test.Field<int>(test.Player, "m_PathIndex"));
+                Assert.Equal(598f, test.Player.PositionY);
+
+                // A rising path crosses the first one at x 450; the first test of the crossing and
+                // the stored one both move the player onto it.
+                test.Player.PositionX = 452;
+                AddPath(test, 440, 602, 540, 562);
+                for (int i = 0; i < 2; ++i)
+                {
+                    test.Frames(1);
+                    Assert.Equal(3, test.Field<int>(test.Player, "m_PathIndex"));
+                    Assert.Equal(597.2f, test.Player.PositionY, 3);
+                    typeof(CGameCharacter).GetField("m_PathIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(test.Player, 1);
+                    test.Player.PositionY = 598;
+                }
+            }
+        }
+
         [Fact]
         public void WallSlideAndWallJumpOnlyOnSlidableRectangles()
         {
@@ -111,6 +149,14 @@ namespace SOLVEBEX.Tests
                 test.Frames(40);
                 Assert.Equal(0.8f, test.Health, 3);
                 Assert.Equal("another", test.Field<string>(test.Game.MessageManager, "m_Message"));
+
+                // A message shown while the last one fades still fades out in its own time.
+                test.PutPlayerAt(1100, 590);
+                test.FramesUntil(() => test.Field<bool>(test.Game.MessageManager, "m_Fading"), 6);
+                test.Game.MessageManager.ShowMessage("one more", 1);
+                test.Frames(70);
+                Assert.InRange(test.Field<CSpriteText>(test.Game.MessageManager, "m_MessageText").CurAlpha, 1, 254);
+                test.FramesUntil(() => test.Field<CSpriteText>(test.Game.MessageManager, "m_MessageText") == null, 2);
             }
         }
     }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using SOLVEBEX.SaveLoad;
 using Xunit;
 
@@ -14,6 +16,7 @@ namespace SOLVEBEX.Tests
                 test.Game.GraphicsDeviceManager.PreferredBackBufferHeight = 900;
                 test.Game.SaveLoad.UpdateScoreData("Content/MapData/a_level.bbg", 12, 30.5f);
                 test.Game.SaveLoad.SaveGame();
+                Assert.False(test.Game.SaveLoad.IsLoadingOrSaving);
             }
 
             CSaveLoad loaded = new CSaveLoad();
@@ -25,10 +28,18 @@ namespace SOLVEBEX.Tests
             Assert.Equal(30.5f, score.m_Age);
         }
 
-        [Fact]
-        public void LoadingWithNoSaveKeepsTheDefaults()
+        [Theory]
+        [InlineData(null)]
+        [InlineData("<CSaveData><m_FullScreen>true</m_FullScreen><m_Resolution><X>16")]
+        public void LoadingWithNoSaveOrAnUnreadableOneKeepsTheDefaults(string save_text)
         {
             CTestGame.UseFreshSaveFolder();
+            if (save_text != null)
+            {
+                string folder = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "SOLVEBEX", "Trail");
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "SaveData"), save_text);
+            }
             CSaveLoad save_load = new CSaveLoad();
             save_load.LoadGame();
             Assert.False(save_load.IsLoadingOrSaving);
