@@ -64,7 +64,7 @@ namespace SOLVEBEX.Tests
             }
         }
 
-        internal static CPath AddPath(CTestGame test, params float[] x_y)
+        private static void AddPath(CTestGame test, params float[] x_y)
         {
             CPath path = new CPath();
             for (int i = 0; i < x_y.Length; i += 2)
@@ -72,7 +72,6 @@ namespace SOLVEBEX.Tests
                 path.m_Points.Add(new Vector2(x_y[i], x_y[i + 1]));
             }
             test.Game.CurrentLevel.CollisionLayer.Paths.Add(path);
-            return path;
         }
 
         [Fact]
