@@ -101,7 +101,7 @@ namespace SOLVEBEX
                 {
                     m_DeadWorldSoundHandle = CSoundManager.PlayCueStatic("DeadWind", false);
 
-                    Instance.MessageManager.ShowMessage("When I was a child, I thought you left a trail through the world that you collected when you died", 5d);
+                    Instance.MessageManager.ShowMessage(GUIConstants.ON_DEATH_TEXT, GUIConstants.DEFAULT_MESSAGE_TIME);
                 }
                 else
                 {

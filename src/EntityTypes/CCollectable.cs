@@ -91,7 +91,7 @@ namespace SOLVEBEX.EntityTypes
                             //See if this is the first collectable
                             if (!m_CollectedFirstCollectableDead)
                             {
-                                Game1.Instance.MessageManager.ShowMessage("Our past can give us the strength to go on.", 5.0);
+                                Game1.Instance.MessageManager.ShowMessage(GUIConstants.MEMORY_LIFE_TEXT, GUIConstants.DEFAULT_MESSAGE_TIME);
                                 m_CollectedFirstCollectableDead = true;
                             }
 
@@ -111,7 +111,7 @@ namespace SOLVEBEX.EntityTypes
                             if (!m_CollidedFirstCollectableAlive)
                             {
                                 m_CollidedFirstCollectableAlive = true;
-                                Game1.Instance.MessageManager.ShowMessage("Sometimes it is hard to revisit the past.", 5.0);
+                                Game1.Instance.MessageManager.ShowMessage(GUIConstants.MEMORY_DAMAGE_TEXT, GUIConstants.DEFAULT_MESSAGE_TIME);
                             }
                         }
                     }

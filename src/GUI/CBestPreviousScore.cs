@@ -70,7 +70,7 @@ namespace SOLVEBEX.GUI
                 float fScaling = 0.7f;
                 float lines_spacing = 2;
 
-                CSpriteText text = new CSpriteText(Game1.Instance.TitleFont, "Best Score For This Life", new Vector2(32.0f, y));
+                CSpriteText text = new CSpriteText(Game1.Instance.TitleFont, GUIConstants.BEST_SCORE_TITLE, new Vector2(32.0f, y));
                 text.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.LEFT_ALIGN;
                 text.VerticalAlignment = CSpriteText.VerticalAlignmentType.CENTRAL;
                 text.Scale = fScaling;
@@ -82,7 +82,7 @@ namespace SOLVEBEX.GUI
                 // StringDimensions is read after Scale has been set.
                 y += text.StringDimensions.Y + lines_spacing;
 
-                text = new CSpriteText(Game1.Instance.TitleFont, "Score: " + data.m_Score.ToString(), new Vector2(32.0f, y));
+                text = new CSpriteText(Game1.Instance.TitleFont, GUIConstants.BEST_SCORE_SCORE_SUBTITLE + data.m_Score.ToString(), new Vector2(32.0f, y));
                 text.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.LEFT_ALIGN;
                 text.VerticalAlignment = CSpriteText.VerticalAlignmentType.CENTRAL;
                 text.Scale = fScaling;

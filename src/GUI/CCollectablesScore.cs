@@ -87,7 +87,7 @@ namespace SOLVEBEX.GUI
         public String GetScoreText()
         {
             // Score is the sum of both counts: 3 collected and 5 dropped shows "Score: 8".
-            return "Score: " + (m_NumCollected + m_NumDropped).ToString();
+            return GUIConstants.SCORE + (m_NumCollected + m_NumDropped).ToString();
         }
 
         public void UpdateScreenPositioning()

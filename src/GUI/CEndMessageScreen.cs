@@ -225,7 +225,7 @@ namespace SOLVEBEX.GUI
 
                 m_AgeText = age_text;
 
-                CSpriteText instruction_text = new CSpriteText(font, "Press Space or Start to begin once more", new Vector2(dimensions.X / 2.0f, dimensions.Y * 0.9f));
+                CSpriteText instruction_text = new CSpriteText(font, GUIConstants.END_GAME_RESTART_MESSAGE, new Vector2(dimensions.X / 2.0f, dimensions.Y * 0.9f));
                 instruction_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.BOTTOM;
                 instruction_text.Scale = 0.8f;
                 instruction_text.MaxWidth = dimensions.X * 0.8f;

@@ -175,7 +175,7 @@ namespace SOLVEBEX.GUI
             {
                 Vector2 window_dims = Game1.GetWindowDimensions();
 
-                CSpriteText title_info1 = new CSpriteText(m_TitleFont, "When I was a child, I thought you left a trail through the world...", new Vector2(window_dims.X / 2.0f, 96));
+                CSpriteText title_info1 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_TITLE, new Vector2(window_dims.X / 2.0f, 96));
                 title_info1.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
                 title_info1.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
                 title_info1.Scale = 1f;
@@ -186,7 +186,7 @@ namespace SOLVEBEX.GUI
                 title_info1.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, 0.5f);
                 m_Text.Add(title_info1);
 
-                CSpriteText title_info2 = new CSpriteText(m_TitleFont, "Press Space or Start to begin", new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f));
+                CSpriteText title_info2 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_START_MESSAGE, new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f));
                 title_info2.VerticalAlignment = CSpriteText.VerticalAlignmentType.BOTTOM;
                 title_info2.Scale = 0.8f;
                 title_info2.MaxWidth = window_dims.X * 0.8f;
@@ -201,7 +201,7 @@ namespace SOLVEBEX.GUI
                 // height.
                 float total_offset = title_info2.StringDimensions.Y + 16;
 
-                CSpriteText title_info3 = new CSpriteText(m_TitleFont, "Press O or the Y button to change your display options", new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f + total_offset));
+                CSpriteText title_info3 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_GRAPHICS_OPTIONS_MESSAGE, new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f + total_offset));
                 title_info3.VerticalAlignment = CSpriteText.VerticalAlignmentType.BOTTOM;
                 title_info3.Scale = 0.8f;
                 title_info3.MaxWidth = window_dims.X * 0.8f;
@@ -213,7 +213,7 @@ namespace SOLVEBEX.GUI
 
                 total_offset += title_info3.StringDimensions.Y + 16;
 
-                CSpriteText title_info4 = new CSpriteText(m_TitleFont, "Press Esc or Back button for instructions.", new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f + total_offset));
+                CSpriteText title_info4 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_SHOW_HOW_TO_PLAY, new Vector2(window_dims.X / 2.0f, window_dims.Y * 0.75f + total_offset));
                 title_info4.VerticalAlignment = CSpriteText.VerticalAlignmentType.BOTTOM;
                 title_info4.Scale = 0.8f;
                 title_info4.MaxWidth = window_dims.X * 0.8f;
@@ -355,7 +355,7 @@ namespace SOLVEBEX.GUI
             {
                 if (m_TitleFont != null)
                 {
-                    CSpriteText m_Title_Information1 = new CSpriteText(m_TitleFont, "When I was a child, I thought you left a trail through the world...", new Vector2(window_dims.X / 2.0f, 96));
+                    CSpriteText m_Title_Information1 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_TITLE, new Vector2(window_dims.X / 2.0f, 96));
                     m_Title_Information1.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
                     m_Title_Information1.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
                     m_Title_Information1.Scale = 1f;
@@ -510,7 +510,7 @@ namespace SOLVEBEX.GUI
                     if (m_Text.Count > 0 && m_Text[0].CurAlpha == 0)
                     {
                         Visible = false;
-                        Game1.Instance.MessageManager.ShowMessage("Arrow Keys/Control pad Left Stick - Movement\nShift/Control pad X button - Run\nSpace/Control pad A button - Jump/Wall Jump", 5);
+                        Game1.Instance.MessageManager.ShowMessage(GUIConstants.CONTROLS_TEXT, GUIConstants.DEFAULT_MESSAGE_TIME);
                         Game1.ShowBestPreviousScore();
                     }
                     break;

@@ -198,7 +198,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText title_text = new CSpriteText(
                     m_Font,
-                    "Display Options",
+                    GUIConstants.DISPLAY_OPTIONS_TITLE,
                     new Vector2(window_size.X / 2, height_so_far));
 
                 title_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
@@ -219,7 +219,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText screen_size_text = new CSpriteText(
                     m_Font,
-                    "Screen Size:",
+                    GUIConstants.SCREEN_SIZE_TITLE,
                     new Vector2(option_horizontal_centre, height_so_far));
 
                 screen_size_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.CENTRAL;
@@ -254,7 +254,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText fullscreen_text = new CSpriteText(
                     m_Font,
-                    "Display Full Screen:",
+                    GUIConstants.FULLSCREEN_TITLE_TEXT,
                     new Vector2(option_horizontal_centre, height_so_far));
 
                 fullscreen_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.CENTRAL;
@@ -285,10 +285,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText input_text = new CSpriteText(
                     m_Font,
-                    "Scroll Left & Right with keys or pad to change options\n" +
-                    "Scroll up & down to change selection\n" +
-                    "Enter or the A button to accept\n" +
-                    "Esc or B button to return to the main menu",
+                    GUIConstants.INSTRUCTIONS,
                     new Vector2(window_size.X / 2, (window_size.Y * 95) / 100));
 
                 input_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.BOTTOM;

@@ -76,7 +76,7 @@ namespace SOLVEBEX.GUI
                 float starting_height = 16.0f;
                 CSpriteText title_text = new CSpriteText(
                     title_font,
-                    "How To Play",
+                    GUIConstants.HOW_TO_PLAY_TITLE,
                     new Vector2(window_dimensions.X / 2.0f, starting_height));
 
                 title_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
@@ -93,7 +93,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText intro_text = new CSpriteText(
                     title_font,
-                    "Trail is about making your way through life, encountering the world's challenges as you go. As you play, you leave behind memories. Every memory you leave increases your score, but be warned interacting with them again can be painful! \n \nEventually, as with all things in life, you will die.  Once you die, you start to slowly fade, but gathering up your memories can both restore your strength and increase your score. If you can return to your first memory, then your life is complete.",
+                    GUIConstants.HOW_TO_PLAY,
                     new Vector2(window_dimensions.X / 2.0f, starting_height));
 
                 intro_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
@@ -108,7 +108,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText control_title_text = new CSpriteText(
                     title_font,
-                    "Controls",
+                    GUIConstants.CONTROLS_TITLE,
                     new Vector2(window_dimensions.X / 2.0f, starting_height));
 
                 control_title_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
@@ -124,9 +124,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText control_text = new CSpriteText(
                     title_font,
-                    "Arrow Keys/Control pad Left Stick - Movement\n" 
-                    +"Shift/Control pad X button - Run\n" 
-                    +"Space/Control pad A button - Jump/Wall Jump",
+                    GUIConstants.CONTROLS_TEXT,
                     new Vector2(window_dimensions.X / 2.0f, starting_height));
 
                 control_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
@@ -141,7 +139,7 @@ namespace SOLVEBEX.GUI
 
                 CSpriteText go_back_text = new CSpriteText(
                     title_font,
-                    "Press Esc or the Back button to go back.",
+                    GUIConstants.ESCAPE_INSTRUCTION,
                     new Vector2(window_dimensions.X / 2.0f, starting_height));
 
                 go_back_text.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;

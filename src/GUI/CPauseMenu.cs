@@ -131,7 +131,7 @@ namespace SOLVEBEX.GUI
 
             CSpriteText title_text = new CSpriteText(
                 TitleFont,
-                "Paused",
+                GUIConstants.PAUSED_TITLE,
                 new Vector2(window_dimensions.X / 2.0f, 48.0f)
             );
             // Colours invert in the dead world so the text contrasts with its background.
@@ -141,7 +141,7 @@ namespace SOLVEBEX.GUI
 
             CSpriteText how_to_text = new CSpriteText(
                 TitleFont,
-                "Press Space or Back button for instructions.",
+                GUIConstants.PAUSE_SHOW_HOW_TO_PLAY,
                 new Vector2(window_dimensions.X / 2.0f, 64.0f + title_text.StringDimensions.Y)
                 );
             how_to_text.Scale = 0.8f;
@@ -151,7 +151,7 @@ namespace SOLVEBEX.GUI
 
             CSpriteText quit_text = new CSpriteText(
                 TitleFont,
-                "Press Q to quit the game.",
+                GUIConstants.PAUSE_QUIT_INSTRUCTIONS,
                 new Vector2(window_dimensions.X / 2.0f, 64.0f + title_text.StringDimensions.Y + how_to_text.StringDimensions.Y)
                 );
             quit_text.Scale = 0.8f;

@@ -64,13 +64,13 @@ namespace SOLVEBEX.GUI
                 {
                     // Progress is a percentage of the dominant axis; for example an offset of 300
                     // with a max of 1200 gives 25.
-                    float cur_age = (((float)offset / (float)max_offset) * 100);
+                    float cur_age = (((float)offset / (float)max_offset) * GUIConstants.MAX_AGE);
 
                     // is highest
                     if (cur_age > m_HighestPlayerAgeReached)
                     {
                         // max age is 100 years
-                        if (cur_age <= 100)
+                        if (cur_age <= GUIConstants.MAX_AGE)
                         {
                             m_HighestPlayerAgeReached = cur_age;
                         }
@@ -81,17 +81,17 @@ namespace SOLVEBEX.GUI
 
         public string GetTextForAge(float age)
         {
-            string retval = "Age: ";
+            string retval = GUIConstants.AGE;
 
             int whole_number = (int)Math.Floor(age);
 
-            retval += whole_number.ToString() + " years";
+            retval += whole_number.ToString() + GUIConstants.YEARS;
 
             // Under 10 years the months are counted up in twelfths, so 2.3 gives "2 years and 4
             // months" and 2.95 gives "2 years and 12 months".
             if (age < 10)
             {
-                retval += " and ";
+                retval += GUIConstants.AND;
 
                 float left = age - (float)whole_number;
                 float cur_month = 0;
@@ -99,7 +99,7 @@ namespace SOLVEBEX.GUI
                 {
                     if (left <= cur_month)
                     {
-                        retval += i.ToString() + " months";
+                        retval += i.ToString() + GUIConstants.MONTHS;
                         break;
                     }
 
