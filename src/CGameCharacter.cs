@@ -76,11 +76,11 @@ namespace SOLVEBEX
 
             // The character starts airborne with no surface references; gravity brings it down to
             // land.
-            m_PathIndex = -1;
-            m_CollisionRectangleIndex = -1;
-            m_DynamicObjectIndex = -1;
-            m_DynamicWallIndex = -1;
-            m_WallIndex = -1;
+            m_PathIndex = Constants.INVALID_INDEX;
+            m_CollisionRectangleIndex = Constants.INVALID_INDEX;
+            m_DynamicObjectIndex = Constants.INVALID_INDEX;
+            m_DynamicWallIndex = Constants.INVALID_INDEX;
+            m_WallIndex = Constants.INVALID_INDEX;
 
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
             m_WallState = EWallState.NONE;
@@ -97,11 +97,11 @@ namespace SOLVEBEX
             m_WidthSmall = width_small;
             m_Height = height;
 
-            m_PathIndex = -1;
-            m_CollisionRectangleIndex = -1;
-            m_DynamicObjectIndex = -1;
-            m_DynamicWallIndex = -1;
-            m_WallIndex = -1;
+            m_PathIndex = Constants.INVALID_INDEX;
+            m_CollisionRectangleIndex = Constants.INVALID_INDEX;
+            m_DynamicObjectIndex = Constants.INVALID_INDEX;
+            m_DynamicWallIndex = Constants.INVALID_INDEX;
+            m_WallIndex = Constants.INVALID_INDEX;
 
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
             m_WallState = EWallState.NONE;
@@ -136,7 +136,7 @@ namespace SOLVEBEX
 
         public bool IsStandingOnAnEntity
         {
-            get { return m_DynamicObjectIndex != -1 && m_DynamicObjectState == EDynamicObjectState.ON_TOP; }
+            get { return m_DynamicObjectIndex != Constants.INVALID_INDEX && m_DynamicObjectState == EDynamicObjectState.ON_TOP; }
         }
 
         public virtual void DoDeathRectangleReplacement() { }
@@ -158,7 +158,7 @@ namespace SOLVEBEX
 				// Entity walls are released once the rectangles no longer touch on either axis.
 				// Level walls, just below, are released only when the character leaves the wall's
 				// vertical span.
-				if( m_DynamicWallIndex != -1 )
+				if( m_DynamicWallIndex != Constants.INVALID_INDEX )
 				{
 					Rectangle large_rectangle = CollisionRectangleLarge;
 					Rectangle obj_rectanlge = current_level.EntityManager.Entities[ m_DynamicWallIndex ].CollisionRectangle;
@@ -166,19 +166,19 @@ namespace SOLVEBEX
 					if (large_rectangle.Bottom < obj_rectanlge.Top || large_rectangle.Top > obj_rectanlge.Bottom ||
 						large_rectangle.Right < obj_rectanlge.Left || large_rectangle.Left > obj_rectanlge.Right)
 					{
-						m_DynamicWallIndex = -1;
+						m_DynamicWallIndex = Constants.INVALID_INDEX;
 						m_WallState = EWallState.NONE;
 					}
 				}
 				
-				if(m_WallIndex != -1)
+				if(m_WallIndex != Constants.INVALID_INDEX)
 				{
 					Rectangle large_rectangle = CollisionRectangleLarge;
 					Rectangle obj_rectanlge = current_level.CollisionLayer.CollisionRectangles[ m_WallIndex ].Rectangle;
 
 					if (large_rectangle.Bottom < obj_rectanlge.Top || large_rectangle.Top > obj_rectanlge.Bottom)
 					{
-						m_WallIndex = -1;
+						m_WallIndex = Constants.INVALID_INDEX;
 						m_WallState = EWallState.NONE;
 					}
 				}
@@ -186,7 +186,7 @@ namespace SOLVEBEX
 
 			// if we are on top of a dymanic object (entity) then rather than using velocities to move the player, we will directly set their position
 			// in this way, we prevent so much jittering as they move with the platform
-			if (m_DynamicObjectIndex != -1 && m_DynamicObjectState == EDynamicObjectState.ON_TOP)
+			if (m_DynamicObjectIndex != Constants.INVALID_INDEX && m_DynamicObjectState == EDynamicObjectState.ON_TOP)
 			{
 				// This is the platform's movement since the last frame. It is applied as a direct
 				// position change rather than through velocity. Movement toward a wall the
@@ -268,7 +268,7 @@ namespace SOLVEBEX
 				// unaccelerated launch speed. The acceleration is 900 units per second squared;
 				// for example, a frame of 1/60 s adds 15 to Y velocity.
 				m_Position.Y += m_Velocity.Y * elapsed_time;
-				m_Velocity.Y += 900f * elapsed_time;
+				m_Velocity.Y += Constants.GRAVITY * elapsed_time;
 			}
 
 			// if we are on the ground, and not touching a path (ie. we are on a platform)
@@ -287,7 +287,7 @@ namespace SOLVEBEX
 
 					// test to see if we have been moved off the platform and should continue falling
 					// test against all entities now, not just dynamic objects
-					if(m_DynamicObjectState == EDynamicObjectState.ON_TOP && m_DynamicObjectIndex != -1 )
+					if(m_DynamicObjectState == EDynamicObjectState.ON_TOP && m_DynamicObjectIndex != Constants.INVALID_INDEX )
 					{
 						Rectangle player_small_rectangle = CollisionRectangleSmall;
 
@@ -296,20 +296,20 @@ namespace SOLVEBEX
                         // zero vertical speed.
                         if (player_small_rectangle.Left > current_level.EntityManager.Entities[m_DynamicObjectIndex].CollisionRectangle.Right || player_small_rectangle.Right < current_level.EntityManager.Entities[m_DynamicObjectIndex].CollisionRectangle.Left)
 						{
-							m_DynamicObjectIndex = -1;
+							m_DynamicObjectIndex = Constants.INVALID_INDEX;
 							m_DynamicObjectState = EDynamicObjectState.NONE;
 							TakeOff();
 						}
 					}
 
 					// test to see if we have left the entity, if so then reset the inside flag
-					if (m_DynamicObjectState == EDynamicObjectState.INSIDE && m_DynamicObjectIndex != -1 )
+					if (m_DynamicObjectState == EDynamicObjectState.INSIDE && m_DynamicObjectIndex != Constants.INVALID_INDEX )
 					{
                         Rectangle large_rectangle = CollisionRectangleLarge;
 
                         if (!current_level.EntityManager.Entities[m_DynamicObjectIndex].CollisionRectangle.Intersects(large_rectangle)) // NOTE: n.b. Im not sure if I should still be using the large rectangle to calculate this
 						{
-							m_DynamicObjectIndex = -1;
+							m_DynamicObjectIndex = Constants.INVALID_INDEX;
 							m_DynamicObjectState = EDynamicObjectState.NONE;
 						}
 					}
@@ -368,7 +368,7 @@ namespace SOLVEBEX
 					// but havent because we are still on a path then we don't do
 					bool is_on_a_path = false;
 
-					if (m_CollisionRectangleIndex != -1)
+					if (m_CollisionRectangleIndex != Constants.INVALID_INDEX)
 					{
 						// test to see if we need to take off the top of a collision rectangle and "move to" a cresting path that we also travel over
 						// see if we're standing over the intersect of a path you can jump off and jump to another one you didnt know was there
@@ -376,7 +376,7 @@ namespace SOLVEBEX
 						foreach (CPath path in current_level.CollisionLayer.Paths)
 						{
 							int section = path.GetSectionContainingX(PositionX);
-							if (section != -1)
+							if (section != Constants.INVALID_INDEX)
 							{
 								float path_y = path.GetInterpolatedY(section, PositionX);
 								float collision_y = current_level.CollisionLayer.CollisionRectangles[m_CollisionRectangleIndex].Top;
@@ -385,7 +385,7 @@ namespace SOLVEBEX
 								// path lies above the block top and by less than 5 units. For
 								// example, a block top at 300 and a path at 297 qualifies, while a
 								// path at 294 does not.
-								if (path_y < collision_y && System.Math.Abs(path_y - collision_y) < 5)
+								if (path_y < collision_y && System.Math.Abs(path_y - collision_y) < Constants.COLLISION_TRANSITION_Y_FUDGE_VALUE)
 								{
 									// set the players position
 									PositionY = path_y;
@@ -394,7 +394,7 @@ namespace SOLVEBEX
 									m_PathIndex = path_index;
 
 									// turn off the m_CollisionRectangleIndex as now the player is touching a path on top of a collision rectangle
-									m_CollisionRectangleIndex = -1;
+									m_CollisionRectangleIndex = Constants.INVALID_INDEX;
 
 									// set the path test to succeed
 									is_on_a_path = true;
@@ -410,13 +410,13 @@ namespace SOLVEBEX
 
 						// Falling off a block edge is checked only when no path took over this
 						// frame.
-						if (is_on_a_path == false && m_CollisionRectangleIndex != -1)
+						if (is_on_a_path == false && m_CollisionRectangleIndex != Constants.INVALID_INDEX)
 						{
 							// see if the player has jumped off the edge of the collision rectangle
 							Rectangle player_small_rectangle = CollisionRectangleSmall;
                             if (player_small_rectangle.Left > current_level.CollisionLayer.CollisionRectangles[m_CollisionRectangleIndex].Right || player_small_rectangle.Right < current_level.CollisionLayer.CollisionRectangles[m_CollisionRectangleIndex].Left)
 							{
-								m_CollisionRectangleIndex = -1;
+								m_CollisionRectangleIndex = Constants.INVALID_INDEX;
 								TakeOff();
 
 								// because we are taking off and we caught a resolution vector when colliding with the collision rectangle we
@@ -426,7 +426,7 @@ namespace SOLVEBEX
 							}
 						}
 					}
-					else if (m_PathIndex != -1)
+					else if (m_PathIndex != Constants.INVALID_INDEX)
 					{
 						// If the path no longer covers the character's X, desired_y keeps the
 						// current Y and desired_section stays -1. That value later signals that
@@ -436,7 +436,7 @@ namespace SOLVEBEX
 						Rectangle player_small_rectangle = CollisionRectangleSmall;
 						
 						int desired_section = current_level.CollisionLayer.Paths[m_PathIndex].GetSectionContainingX(PositionX);
-						if (desired_section != -1)
+						if (desired_section != Constants.INVALID_INDEX)
 						{
 							desired_y = current_level.CollisionLayer.Paths[m_PathIndex].GetInterpolatedY(desired_section, PositionX);
 
@@ -454,7 +454,7 @@ namespace SOLVEBEX
 							{
 								PositionY = collision_rectangle.Top;
 								m_CollisionRectangleIndex = rectangle_index;
-								m_PathIndex = -1;
+								m_PathIndex = Constants.INVALID_INDEX;
 								is_on_a_path = true;
 							}
 							rectangle_index++;
@@ -483,7 +483,7 @@ namespace SOLVEBEX
 											rectangle_index++;
 											continue;
 										}
-										else if (System.Math.Abs(intersection_position.X - PositionX) < 5)
+										else if (System.Math.Abs(intersection_position.X - PositionX) < Constants.PATH_INTERSECTION_TRANSITION_FUDGE_VALUE)
 										{
 											// test to see if the target path would put us on, or under the next path, if it would put us on top then change paths
 											float new_y = path.GetInterpolatedY(path.GetSectionContainingX(PositionX), PositionX);
@@ -506,7 +506,7 @@ namespace SOLVEBEX
 										// find which section of the target path we are on now
 										// if the intersection touches the edges off the sections ignore it
 										int to_path_section = path.GetSectionContainingX(PositionX);
-										if (to_path_section != -1)
+										if (to_path_section != Constants.INVALID_INDEX)
 										{
 											int from_path_section = current_level.CollisionLayer.Paths[m_PathIndex].GetSectionContainingX(PositionX);
 
@@ -523,7 +523,7 @@ namespace SOLVEBEX
 												path.AddIntersection(m_PathIndex, true, ref intersection_position);
 												current_level.CollisionLayer.Paths[m_PathIndex].AddIntersection(rectangle_index, true, ref intersection_position);
 
-												if (System.Math.Abs(intersection_position.X - PositionX) < 5)
+												if (System.Math.Abs(intersection_position.X - PositionX) < Constants.PATH_INTERSECTION_TRANSITION_FUDGE_VALUE)
 												{
 													// test to see if the target path would put us on, or under the next path, if it would put us on top then change paths
 													// ( sections and positions do not nessesarily line up ) so just do a vertical line from our position and see the difference
@@ -556,13 +556,13 @@ namespace SOLVEBEX
 						// to just leave them where they are as they haven't collided with any rectangles this frame
 						// N.B. a desirable side effect of this fix is that the m_PathIndex is no longer able to just be set to -1 to activate "fall off the path" logic for the character
 						// they have to also get knocked off the end if wanted - GOOD
-						if (is_on_a_path == false && m_PathIndex != -1)
+						if (is_on_a_path == false && m_PathIndex != Constants.INVALID_INDEX)
 						{
 							// if the active path is no longer on the current paths x range, then just take off from death rectangles
 							// to solve paths JITTERING (n.b. hence the -1) between two paths of decreasing length when you pass under the end of the path
-							if (desired_section == -1)
+							if (desired_section == Constants.INVALID_INDEX)
 							{
-								m_PathIndex = -1;
+								m_PathIndex = Constants.INVALID_INDEX;
 								TakeOff();
 								return;
 							}
@@ -590,7 +590,7 @@ namespace SOLVEBEX
 
 							int desired_section = path.GetSectionContainingX(PositionX);
 
-							if (old_section != -1 && desired_section != -1)
+							if (old_section != Constants.INVALID_INDEX && desired_section != Constants.INVALID_INDEX)
 							{
 								float old_y = path.GetInterpolatedY(old_section, old_position.X);
 								float desired_y = path.GetInterpolatedY(desired_section, PositionX);
@@ -604,7 +604,7 @@ namespace SOLVEBEX
 									PositionY = desired_y;
 
 									m_PathIndex = path_index;
-									m_CollisionRectangleIndex = -1;
+									m_CollisionRectangleIndex = Constants.INVALID_INDEX;
 
 									m_Velocity.Y = 0;
 
@@ -735,7 +735,7 @@ namespace SOLVEBEX
                                 // Wall sliding starts only when the vertical overlap is over 10
                                 // units, so a shallow corner graze does not attach the character
                                 // to the wall.
-                                if( resolution_vector.Y < -10 || resolution_vector.Y > 10 )
+                                if( resolution_vector.Y < Constants.WALL_SLIDE_LEEWAY_UP || resolution_vector.Y > Constants.WALL_SLIDE_LEEWAY_DOWN )
                                 {
                                     if (resolution_vector.X < 0)
                                     {
@@ -836,7 +836,7 @@ namespace SOLVEBEX
                         }
                         else
                         {
-                            if (resolution_vector.Y < -10 || resolution_vector.Y > 10)
+                            if (resolution_vector.Y < Constants.WALL_SLIDE_LEEWAY_UP || resolution_vector.Y > Constants.WALL_SLIDE_LEEWAY_DOWN)
                             {
                                 if( resolution_vector.X < 0 )
                                 {
@@ -967,7 +967,7 @@ namespace SOLVEBEX
                             }
                             else
                             {
-                                bool can_slide = resolution_vector.Y < -10 || resolution_vector.Y > 10;
+                                bool can_slide = resolution_vector.Y < Constants.WALL_SLIDE_LEEWAY_UP || resolution_vector.Y > Constants.WALL_SLIDE_LEEWAY_DOWN;
 
                                 resolution_vector.Y = 0;
 
@@ -1038,18 +1038,18 @@ namespace SOLVEBEX
             m_Velocity.Y = 0;
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
             m_DynamicObjectState = EDynamicObjectState.NONE;
-            m_DynamicObjectIndex = -1;
+            m_DynamicObjectIndex = Constants.INVALID_INDEX;
         }
 
         protected void Jump(float jump_speed)
         {
             m_Velocity.Y = jump_speed;
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
-            m_PathIndex = -1;
-            m_CollisionRectangleIndex = -1;
+            m_PathIndex = Constants.INVALID_INDEX;
+            m_CollisionRectangleIndex = Constants.INVALID_INDEX;
             m_WallState = EWallState.NONE;
             m_DynamicObjectState = EDynamicObjectState.NONE;
-            m_DynamicObjectIndex = -1;
+            m_DynamicObjectIndex = Constants.INVALID_INDEX;
         }
 
         /// <summary>
@@ -1078,11 +1078,11 @@ namespace SOLVEBEX
             m_Velocity.X = x_velocity;
             m_Velocity.Y = y_velocity;
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
-            m_PathIndex = -1;
-            m_CollisionRectangleIndex = -1;
+            m_PathIndex = Constants.INVALID_INDEX;
+            m_CollisionRectangleIndex = Constants.INVALID_INDEX;
             m_WallState = EWallState.NONE;
             m_DynamicObjectState = EDynamicObjectState.NONE;
-            m_DynamicObjectIndex = -1;
+            m_DynamicObjectIndex = Constants.INVALID_INDEX;
         }
         
 

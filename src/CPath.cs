@@ -51,7 +51,7 @@ namespace SOLVEBEX
                 }
             }
 
-            return -1;
+            return Constants.INVALID_INDEX;
         }
 
         /// <summary>

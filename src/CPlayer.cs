@@ -205,8 +205,8 @@ namespace SOLVEBEX
             m_Position = player_start;
             // The -1 indices mean the player belongs to no collision rectangle or path until the
             // base class finds one.
-            m_CollisionRectangleIndex = -1;
-            m_PathIndex = -1;
+            m_CollisionRectangleIndex = Constants.INVALID_INDEX;
+            m_PathIndex = Constants.INVALID_INDEX;
             m_CollisionState = ECharacterCollisionState.ECCS_IN_AIR;
             m_IsRunning = false;
             m_IsJumping = false;

@@ -82,9 +82,9 @@ namespace SOLVEBEX
         bool m_SingleStep;
         /// <summary>
         /// The handle returned when the dead-wind cue starts, so the cue can be stopped when the
-        /// world comes back to life. -1 means no cue has been started yet.
+        /// world comes back to life. An invalid handle means no cue has been started yet.
         /// </summary>
-        int m_DeadWorldSoundHandle = -1;
+        int m_DeadWorldSoundHandle = CSoundManager.INVALID_SOUND_HANDLE;
 
         #region Accessors
         public bool IsWorldDead

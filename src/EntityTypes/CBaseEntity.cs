@@ -197,7 +197,7 @@ namespace SOLVEBEX.EntityTypes
             base.Draw(sprite_batch);
 
             // The origin is the frame centre, so m_Position is the player's centre, not a corner.
-            sprite_batch.Draw(Game1.GetSpriteSheetTexture("XMLData\\RunningMan"), m_Position, m_PlayerSourceRect, Color.White * m_Alpha, 0.0f, new Vector2(m_PlayerSourceRect.Width / 2, m_PlayerSourceRect.Height / 2), 1.0f, m_SpriteEffect, 0.0f);
+            sprite_batch.Draw(Game1.GetSpriteSheetTexture(CPlayer.RUNNING_MAN_SPRITESHEET), m_Position, m_PlayerSourceRect, Color.White * m_Alpha, 0.0f, new Vector2(m_PlayerSourceRect.Width / 2, m_PlayerSourceRect.Height / 2), 1.0f, m_SpriteEffect, 0.0f);
         }
     }
 

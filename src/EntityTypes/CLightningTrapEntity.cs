@@ -30,7 +30,7 @@ namespace SOLVEBEX.EntityTypes
         private float m_DamagePerHit = .1f;
         private static float PIXELS_PER_LINE = 5f;
         public float DamagePerHit { get { return m_DamagePerHit; } set { m_DamagePerHit = value; } }
-        private int m_HummingSoundHandle = -1;
+        private int m_HummingSoundHandle = Sound.CSoundManager.INVALID_SOUND_HANDLE;
 
         public CLightningTrapEntity()
         {
@@ -75,9 +75,9 @@ namespace SOLVEBEX.EntityTypes
             {
                 if (IsVisible())
                 {
-                    // A handle of -1 means no hum is playing, which keeps a second looping cue
+                    // An invalid handle means no hum is playing, which keeps a second looping cue
                     // from starting each frame.
-                    if (m_HummingSoundHandle == -1)
+                    if (m_HummingSoundHandle == Sound.CSoundManager.INVALID_SOUND_HANDLE)
                     {
                         Vector2 v = this.Position - TargetPosition;
                         // Position - 0.5 * (Position - TargetPosition) is the midpoint; for (0,0)
@@ -89,11 +89,11 @@ namespace SOLVEBEX.EntityTypes
                 }
                 else
                 {
-                    if (m_HummingSoundHandle != -1)
+                    if (m_HummingSoundHandle != Sound.CSoundManager.INVALID_SOUND_HANDLE)
                     {
                         Sound.CSoundManager.RemoveSoundWithHandleStatic(m_HummingSoundHandle, Microsoft.Xna.Framework.Audio.AudioStopOptions.Immediate);
                         // Reset so the hum restarts the next time the bolt turns visible.
-                        m_HummingSoundHandle = -1;
+                        m_HummingSoundHandle = Sound.CSoundManager.INVALID_SOUND_HANDLE;
                     }
                 }
             }

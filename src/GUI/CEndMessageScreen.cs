@@ -25,7 +25,7 @@ namespace SOLVEBEX.GUI
         private bool m_WonGame = false;
         private double m_TimeBeenDisplayedFor = 0.0;
 
-        private int m_MusicHandle = -1;
+        private int m_MusicHandle = CSoundManager.INVALID_SOUND_HANDLE;
 
         //! The collected ratio we need to achieve to get a 'great' score.
         private float GREAT_SCORE_RATIO = 0.9f;
@@ -66,7 +66,7 @@ namespace SOLVEBEX.GUI
                         m_ScoreText = null;
                         // Clearing the handle lets the next ShowEndingMessage start the menu music
                         // again.
-                        m_MusicHandle = -1;
+                        m_MusicHandle = CSoundManager.INVALID_SOUND_HANDLE;
                         Game1.Instance.IsWorldDead = false;
                         Game1.Instance.ResetPlayer();
 
@@ -248,7 +248,7 @@ namespace SOLVEBEX.GUI
                 m_TimeBeenDisplayedFor = 0.0;
 
                 // The check stops a second menu cue from starting while one is already playing.
-                if (m_MusicHandle == -1)
+                if (m_MusicHandle == CSoundManager.INVALID_SOUND_HANDLE)
                 {
                     m_MusicHandle = CSoundManager.PlayCueStatic("Menu", false);
                     CSoundManager.FadeInMusic(0.5f);

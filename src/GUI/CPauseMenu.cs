@@ -37,9 +37,9 @@ namespace SOLVEBEX.GUI
                     if (m_Visible)
                     {
                         Show();
-                        // A handle of -1 means no menu cue is playing; this keeps repeated opens
+                        // An invalid handle means no menu cue is playing; this keeps repeated opens
                         // from stacking cues.
-                        if (m_MusicHandle == -1)
+                        if (m_MusicHandle == CSoundManager.INVALID_SOUND_HANDLE)
                         {
                             m_MusicHandle = CSoundManager.PlayCueStatic("Menu", false);
                             CSoundManager.FadeInMusic(0.5f);
@@ -59,7 +59,7 @@ namespace SOLVEBEX.GUI
                         Hide();
                         CSoundManager.FadeOutMusic("Menu", 3.0f);
                         // Reset so the next open starts the menu cue again.
-                        m_MusicHandle = -1;
+                        m_MusicHandle = CSoundManager.INVALID_SOUND_HANDLE;
                     }
                 }
             }
@@ -76,7 +76,7 @@ namespace SOLVEBEX.GUI
         private double m_TimeLastClosed = -1.0;
         private SpriteFont m_TitleFont = null;
         
-        private int m_MusicHandle = -1;
+        private int m_MusicHandle = CSoundManager.INVALID_SOUND_HANDLE;
 
         private CHowToPlayScreen m_HowToPlayScreen = new CHowToPlayScreen(true);
         private double m_TimeTilCanToggleHowToPlayScreen = TIME_TIL_CAN_TOGGLE_HOW_TO_PLAY;
