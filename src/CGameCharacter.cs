@@ -161,10 +161,10 @@ namespace SOLVEBEX
 				if( m_DynamicWallIndex != Constants.INVALID_INDEX )
 				{
 					Rectangle large_rectangle = CollisionRectangleLarge;
-					Rectangle obj_rectanlge = current_level.EntityManager.Entities[ m_DynamicWallIndex ].CollisionRectangle;
+					Rectangle obj_rectangle = current_level.EntityManager.Entities[ m_DynamicWallIndex ].CollisionRectangle;
 
-					if (large_rectangle.Bottom < obj_rectanlge.Top || large_rectangle.Top > obj_rectanlge.Bottom ||
-						large_rectangle.Right < obj_rectanlge.Left || large_rectangle.Left > obj_rectanlge.Right)
+					if (large_rectangle.Bottom < obj_rectangle.Top || large_rectangle.Top > obj_rectangle.Bottom ||
+						large_rectangle.Right < obj_rectangle.Left || large_rectangle.Left > obj_rectangle.Right)
 					{
 						m_DynamicWallIndex = Constants.INVALID_INDEX;
 						m_WallState = EWallState.NONE;
@@ -174,9 +174,9 @@ namespace SOLVEBEX
 				if(m_WallIndex != Constants.INVALID_INDEX)
 				{
 					Rectangle large_rectangle = CollisionRectangleLarge;
-					Rectangle obj_rectanlge = current_level.CollisionLayer.CollisionRectangles[ m_WallIndex ].Rectangle;
+					Rectangle obj_rectangle = current_level.CollisionLayer.CollisionRectangles[ m_WallIndex ].Rectangle;
 
-					if (large_rectangle.Bottom < obj_rectanlge.Top || large_rectangle.Top > obj_rectanlge.Bottom)
+					if (large_rectangle.Bottom < obj_rectangle.Top || large_rectangle.Top > obj_rectangle.Bottom)
 					{
 						m_WallIndex = Constants.INVALID_INDEX;
 						m_WallState = EWallState.NONE;
@@ -463,13 +463,12 @@ namespace SOLVEBEX
 						if (is_on_a_path == false)
 						{
 							// see if we are standing over the intersect of a path you can jump off and jump to another one you didnt know was there ( no collision rectangle needed )
-							rectangle_index = 0;
+							int path_index = 0;
 							foreach (CPath path in current_level.CollisionLayer.Paths)
 							{
-								// rectangle_index here counts paths, not rectangles. The current
-								// path is skipped, and the counter must advance on every loop,
-								// including the continue branch.
-								if (rectangle_index != m_PathIndex)
+								// The current path is skipped, and the counter must advance on
+								// every loop, including the continue branch.
+								if (path_index != m_PathIndex)
 								{
 									bool have_stored_intersection = false;
 									Vector2 intersection_position = new Vector2();
@@ -480,7 +479,7 @@ namespace SOLVEBEX
 									{
 										if (have_stored_intersection == false)
 										{
-											rectangle_index++;
+											path_index++;
 											continue;
 										}
 										else if (System.Math.Abs(intersection_position.X - PositionX) < Constants.PATH_INTERSECTION_TRANSITION_FUDGE_VALUE)
@@ -496,7 +495,7 @@ namespace SOLVEBEX
 											if (new_y <= old_y)
 											{
 												PositionY = new_y;
-												m_PathIndex = rectangle_index;
+												m_PathIndex = path_index;
 												is_on_a_path = true;
 											}
 										}
@@ -521,7 +520,7 @@ namespace SOLVEBEX
 											if (Utils.LineIntersection(ref point_a1, ref point_a2, ref point_b1, ref point_b2, ref intersection_position))
 											{
 												path.AddIntersection(m_PathIndex, true, ref intersection_position);
-												current_level.CollisionLayer.Paths[m_PathIndex].AddIntersection(rectangle_index, true, ref intersection_position);
+												current_level.CollisionLayer.Paths[m_PathIndex].AddIntersection(path_index, true, ref intersection_position);
 
 												if (System.Math.Abs(intersection_position.X - PositionX) < Constants.PATH_INTERSECTION_TRANSITION_FUDGE_VALUE)
 												{
@@ -534,7 +533,7 @@ namespace SOLVEBEX
 													if (new_y <= old_y)
 													{
 														PositionY = new_y;
-														m_PathIndex = rectangle_index;
+														m_PathIndex = path_index;
 														is_on_a_path = true;
 													}
 												}
@@ -542,12 +541,12 @@ namespace SOLVEBEX
 											else
 											{
 												path.AddIntersection(m_PathIndex, false, ref intersection_position);
-												current_level.CollisionLayer.Paths[m_PathIndex].AddIntersection(rectangle_index, false, ref intersection_position);
+												current_level.CollisionLayer.Paths[m_PathIndex].AddIntersection(path_index, false, ref intersection_position);
 											}
 										}
 									}
 								}
-								rectangle_index++;
+								path_index++;
 							}
 						}
 

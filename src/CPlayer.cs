@@ -75,11 +75,11 @@ namespace SOLVEBEX
 
         EPlayerAnimations m_CurrentAnimation;
 
-        private int count;
+        private int m_UpdatesSinceOutline;
 
         private Particles.CParticleSystem m_Particles;
         private float m_TimeTillParticle;
-        private Vector2 m_ParticleStatPos;
+        private Vector2 m_ParticleStartPos;
 
         // Constructors
         public CPlayer(int width, int width_small, int height) : base(width, width_small, height)
@@ -195,7 +195,7 @@ namespace SOLVEBEX
             m_Particles = new Particles.CParticleSystem("XMLData\\PlayerParticle");
             m_Particles.LoadContent();
             m_TimeTillParticle = 0.0f;
-            m_ParticleStatPos = m_Position;
+            m_ParticleStartPos = m_Position;
         }
 
         // Methods
@@ -217,7 +217,7 @@ namespace SOLVEBEX
             m_SpriteEffect = SpriteEffects.None;
             m_HasLastGroundPos = false;
             // Restarting clears the trail counter, but flashing and invulnerability carry over.
-            count = 0;
+            m_UpdatesSinceOutline = 0;
         }
 
         private float GetAcceleration()
@@ -336,7 +336,7 @@ namespace SOLVEBEX
                 m_TimeTillParticle -= (float)game_time.ElapsedGameTime.TotalSeconds;
                 if (m_TimeTillParticle < 0.0f)
                 {
-                    m_Particles.AddParticles(m_ParticleStatPos, Vector2.Zero);
+                    m_Particles.AddParticles(m_ParticleStartPos, Vector2.Zero);
                     m_TimeTillParticle = TIME_BETWEEN_PARTICLES;
                 }
 
@@ -441,16 +441,16 @@ namespace SOLVEBEX
 
                 if (m_CanPlaceOutlines)
                 {
-                    count++;
+                    m_UpdatesSinceOutline++;
 
                     // An outline is placed at most every 15 updates and only while moving. The
                     // count keeps growing while the player stands still, so an outline is placed
                     // on the first frame of movement after that.
-                    if (count >= 15)
+                    if (m_UpdatesSinceOutline >= 15)
                     {
                         if (m_Velocity.X != 0.0f || m_Velocity.Y != 0.0f)
                         {
-                            count = 0;
+                            m_UpdatesSinceOutline = 0;
                             CreatePlayerOutline();
                         }
                     }
@@ -734,7 +734,7 @@ namespace SOLVEBEX
             // The particle emitter follows the top of the drawn figure, and this is recorded
             // during Draw. UpdateParticles in the next Update therefore uses this frame's
             // position.
-            m_ParticleStatPos = m_Position;
+            m_ParticleStartPos = m_Position;
 
 
             ModifySourceRectByPlayerHealth(ref source, ref damage_source);
@@ -761,7 +761,7 @@ namespace SOLVEBEX
             
             // The particle point is lifted by the shrunken height, so it sits on the top of the
             // visible figure.
-            m_ParticleStatPos.Y -= source.Height;
+            m_ParticleStartPos.Y -= source.Height;
             sprite_batch.End();
 
             if (Game1.Instance.IsWorldDead)

@@ -96,19 +96,19 @@ namespace SOLVEBEX
             // example 250 + 20 gives 255.
             alpha_to_update = in_alpha;
 
-            int temp = alpha_to_update;
-            temp += change;
-            if (temp > 255)
+            int new_alpha = alpha_to_update;
+            new_alpha += change;
+            if (new_alpha > 255)
             {
                 alpha_to_update = 255;
             }
-            else if (temp < 0)
+            else if (new_alpha < 0)
             {
                 alpha_to_update = 0;
             }
             else
             {
-                alpha_to_update = (byte)temp;
+                alpha_to_update = (byte)new_alpha;
             }
         }
 
@@ -131,15 +131,15 @@ namespace SOLVEBEX
                 double time_diff = game_time.TotalGameTime.TotalSeconds - m_TimeStartedFading;
                 // Steps are scaled by 255, so a rate of 0.5 over 0.1 s gives (int)12.75 = 12 alpha
                 // levels.
-                int temp = (int)(((double)(m_AlphaChangeTime) * time_diff) * (255.0));
+                int alpha_change = (int)((m_AlphaChangeTime * time_diff) * 255.0);
 
                 if (ToAlpha < FromAlpha)
                 {
                     // When fading down the step becomes negative.
-                    temp = temp * -1;
+                    alpha_change = alpha_change * -1;
                 }
 
-                UpdateAlpha(CurAlpha, out m_CurAlpha, temp);
+                UpdateAlpha(CurAlpha, out m_CurAlpha, alpha_change);
                 // A step that passes the target stops on it.
                 if ((ToAlpha < FromAlpha && CurAlpha < ToAlpha) || (ToAlpha > FromAlpha && CurAlpha > ToAlpha))
                 {
@@ -148,7 +148,7 @@ namespace SOLVEBEX
 
                 // The start time is reset only once a whole step has been applied, so fractions
                 // build up over short frames instead of being lost.
-                if (temp != 0)
+                if (alpha_change != 0)
                 {
                     float value = ((float)CurAlpha / 255f);
                     Color updated = TintColor * value;

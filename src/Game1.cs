@@ -462,9 +462,9 @@ namespace SOLVEBEX
             return null;
         }
 
-        public static bool HasSpriteSheetBeenLoaded(string spite_sheet_path)
+        public static bool HasSpriteSheetBeenLoaded(string sprite_sheet_path)
         {
-            return Instance != null && Instance.m_SpriteSheets.ContainsKey(spite_sheet_path);
+            return Instance != null && Instance.m_SpriteSheets.ContainsKey(sprite_sheet_path);
         }
 
         /// <summary>

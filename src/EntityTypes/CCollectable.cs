@@ -76,8 +76,7 @@ namespace SOLVEBEX.EntityTypes
                 {
                     // Before the world dies, a collectable only responds once it is over 2 seconds
                     // old; once the world is dead, it responds at once.
-                    bool wasAlreadyPickedUp = Game1.Instance.IsWorldDead || m_TimeSinceCreated > TIME_UNTIL_CAN_AFFECT_PLAYER;
-                    if (wasAlreadyPickedUp)
+                    if (Game1.Instance.IsWorldDead || m_TimeSinceCreated > TIME_UNTIL_CAN_AFFECT_PLAYER)
                     {
                         //We collided collect then delete ourself
                         Game1.CollideWithCollectable();

@@ -121,10 +121,10 @@ namespace SOLVEBEX.EntityTypes
                 // drawing and other users see the full box.
                 m_Sprite.BoundingXPadding = -11;
                 m_Sprite.BoundingYPadding = -5;
-                Rectangle r = m_Sprite.BoundingBoxRect;
+                Rectangle hit_box = m_Sprite.BoundingBoxRect;
                 m_Sprite.BoundingXPadding = 0;
                 m_Sprite.BoundingYPadding = 0;
-                if (player_rect.Intersects(r))
+                if (player_rect.Intersects(hit_box))
                 {
                     Game1.ModifyPlayerHealth(-Damage);
                     m_TimeLeftBeforeCanDamagePlayerAgain = 2.0;

@@ -54,9 +54,9 @@ namespace SOLVEBEX.EntityTypes
             // Drops the default three-seconds-on, one-second-off pattern added by the chained
             // constructor, so only the editor pattern remains.
             m_DisplayTiming.Clear();
-            foreach (var a in pattern.Pattern)
+            foreach (var period in pattern.Pattern)
             {
-                m_DisplayTiming.Add(new CLightningVisibilityTiming(a.Visible, a.DisplayPeriodInSeconds));
+                m_DisplayTiming.Add(new CLightningVisibilityTiming(period.Visible, period.DisplayPeriodInSeconds));
             }
         }
 
@@ -79,11 +79,11 @@ namespace SOLVEBEX.EntityTypes
                     // from starting each frame.
                     if (m_HummingSoundHandle == Sound.CSoundManager.INVALID_SOUND_HANDLE)
                     {
-                        Vector2 v = this.Position - TargetPosition;
+                        Vector2 hum_position = this.Position - TargetPosition;
                         // Position - 0.5 * (Position - TargetPosition) is the midpoint; for (0,0)
                         // and (100,40) the hum plays at (50,20).
-                        v = this.Position - 0.5f * v;
-                        m_HummingSoundHandle = Sound.CSoundManager.PlayCueStaticAtPosition("ElectricHum", v, true, false);
+                        hum_position = this.Position - 0.5f * hum_position;
+                        m_HummingSoundHandle = Sound.CSoundManager.PlayCueStaticAtPosition("ElectricHum", hum_position, true, false);
 
                     }
                 }

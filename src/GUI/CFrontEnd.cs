@@ -75,11 +75,11 @@ namespace SOLVEBEX.GUI
             {
                 //if the visibility changes we need to
                 //fade music in/put the gui to sleep
-                bool update_gui_visiblility = m_Visible != value;
+                bool update_gui_visibility = m_Visible != value;
             
                 m_Visible = value;
 
-                if (update_gui_visiblility)
+                if (update_gui_visibility)
                 {
                     // Hiding the front end, or showing it again after play has started, goes to
                     // the else branch and empties every sprite and text list.
@@ -355,27 +355,27 @@ namespace SOLVEBEX.GUI
             {
                 if (m_TitleFont != null)
                 {
-                    CSpriteText m_Title_Information1 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_TITLE, new Vector2(window_dims.X / 2.0f, 96));
-                    m_Title_Information1.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
-                    m_Title_Information1.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
-                    m_Title_Information1.Scale = 1f;
-                    m_Title_Information1.MaxWidth = window_dims.X * 0.95f;
-                    m_Title_Information1.Color = Color.Black;
-                    m_Title_Information1.OutlineColor = Color.White;
-                    m_Title_Information1.Outlined = false;
-                    m_Title_Information1.StartFading(255, 0, CFadeAnimController.FadeType.FADE_TO_AND_STOP, 0.35f);
-                    m_Text.Add(m_Title_Information1);
+                    CSpriteText title_information1 = new CSpriteText(m_TitleFont, GUIConstants.FRONT_END_TITLE, new Vector2(window_dims.X / 2.0f, 96));
+                    title_information1.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
+                    title_information1.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
+                    title_information1.Scale = 1f;
+                    title_information1.MaxWidth = window_dims.X * 0.95f;
+                    title_information1.Color = Color.Black;
+                    title_information1.OutlineColor = Color.White;
+                    title_information1.Outlined = false;
+                    title_information1.StartFading(255, 0, CFadeAnimController.FadeType.FADE_TO_AND_STOP, 0.35f);
+                    m_Text.Add(title_information1);
 
-                    CSpriteText m_Title_Information2 = new CSpriteText(m_TitleFont, "that you collected when you died", new Vector2(window_dims.X / 2.0f, 96.0f + m_Title_Information1.StringDimensions.Y + 16 ));
-                    m_Title_Information2.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
-                    m_Title_Information2.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
-                    m_Title_Information2.Scale = 1f;
-                    m_Title_Information2.MaxWidth = window_dims.X * 0.95f;
-                    m_Title_Information2.Color = Color.Black;
-                    m_Title_Information2.OutlineColor = Color.White;
-                    m_Title_Information2.Outlined = false;
-                    m_Title_Information2.StartFading(255, 0, CFadeAnimController.FadeType.FADE_TO_AND_STOP, 0.35f);
-                    m_Text.Add(m_Title_Information2);
+                    CSpriteText title_information2 = new CSpriteText(m_TitleFont, "that you collected when you died", new Vector2(window_dims.X / 2.0f, 96.0f + title_information1.StringDimensions.Y + 16 ));
+                    title_information2.VerticalAlignment = CSpriteText.VerticalAlignmentType.TOP;
+                    title_information2.HorizontalAlignment = CSpriteText.HorizontalAlignmentType.CENTRAL;
+                    title_information2.Scale = 1f;
+                    title_information2.MaxWidth = window_dims.X * 0.95f;
+                    title_information2.Color = Color.Black;
+                    title_information2.OutlineColor = Color.White;
+                    title_information2.Outlined = false;
+                    title_information2.StartFading(255, 0, CFadeAnimController.FadeType.FADE_TO_AND_STOP, 0.35f);
+                    m_Text.Add(title_information2);
                 }
             }
 

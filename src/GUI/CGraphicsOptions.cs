@@ -65,7 +65,7 @@ namespace SOLVEBEX.GUI
             set
             {
                 m_Visible = value;
-                UpdateForVisiblity();
+                UpdateForVisibility();
             }
         }
 
@@ -173,7 +173,7 @@ namespace SOLVEBEX.GUI
         /// Clearing and rebuilding every text rather than updating it means all labels restart
         /// their fade-in. Also resets the input delay so the screen reacts straight away.
         /// </summary>
-        public void UpdateForVisiblity()
+        public void UpdateForVisibility()
         {
             m_GeneralText.Clear();
             m_FullScreenText.Clear();
@@ -187,12 +187,12 @@ namespace SOLVEBEX.GUI
                 UpdateFromCurrentSettings();
                 Vector2 window_size = Game1.GetWindowDimensions();
 
-                Color color_B = Color.White;
+                Color selected_color = Color.White;
 
-                Color color_B_half = color_B;
+                Color unselected_color = selected_color;
                 // Multiplying a Color scales all four channels, alpha included, giving the dimmed
                 // look of an unselected row.
-                color_B_half *= .6f;
+                unselected_color *= .6f;
 
                 float height_so_far = 16;
 
@@ -206,7 +206,7 @@ namespace SOLVEBEX.GUI
                 title_text.Scale = 1f;
                 title_text.MaxWidth = (window_size.X * 95) / 100;
 
-                title_text.Color = color_B;
+                title_text.Color = selected_color;
                 title_text.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, .5f);
 
                 m_GeneralText.Add(title_text);
@@ -227,7 +227,7 @@ namespace SOLVEBEX.GUI
                 screen_size_text.Scale = 1f;
                 screen_size_text.MaxWidth = (window_size.X * 45) / 100;
 
-                screen_size_text.Color = (m_CurrentSelection == SelectedOption.SCREEN_SIZE) ? color_B : color_B_half;
+                screen_size_text.Color = (m_CurrentSelection == SelectedOption.SCREEN_SIZE) ? selected_color : unselected_color;
                 screen_size_text.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, .5f);
 
                 m_ScreenSizeText.Add(screen_size_text);
@@ -245,7 +245,7 @@ namespace SOLVEBEX.GUI
                 current_screen_size_text.Scale = 1f;
                 current_screen_size_text.MaxWidth = (window_size.X * 45) / 100;
 
-                current_screen_size_text.Color = (m_CurrentSelection == SelectedOption.SCREEN_SIZE) ? color_B : color_B_half;
+                current_screen_size_text.Color = (m_CurrentSelection == SelectedOption.SCREEN_SIZE) ? selected_color : unselected_color;
                 current_screen_size_text.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, .5f);
 
                 m_ScreenSizeText.Add(current_screen_size_text);
@@ -262,7 +262,7 @@ namespace SOLVEBEX.GUI
                 fullscreen_text.Scale = 1f;
                 fullscreen_text.MaxWidth = (window_size.X * 45) / 100;
 
-                fullscreen_text.Color = (m_CurrentSelection == SelectedOption.FULLSCREEN) ? color_B : color_B_half;
+                fullscreen_text.Color = (m_CurrentSelection == SelectedOption.FULLSCREEN) ? selected_color : unselected_color;
                 fullscreen_text.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, .5f);
 
                 m_FullScreenText.Add(fullscreen_text);
@@ -277,7 +277,7 @@ namespace SOLVEBEX.GUI
                 current_fullscreen_text.Scale = 1f;
                 current_fullscreen_text.MaxWidth = (window_size.X * 45) / 100;
 
-                current_fullscreen_text.Color = (m_CurrentSelection == SelectedOption.FULLSCREEN) ? color_B : color_B_half;
+                current_fullscreen_text.Color = (m_CurrentSelection == SelectedOption.FULLSCREEN) ? selected_color : unselected_color;
                 current_fullscreen_text.StartFading(120, 255, CFadeAnimController.FadeType.FADE_TO_AND_STOP, .5f);
 
                 m_FullScreenText.Add(current_fullscreen_text);
@@ -293,7 +293,7 @@ namespace SOLVEBEX.GUI
                 input_text.Scale = .8f;
                 input_text.MaxWidth = (window_size.X * 95) / 100;
 
-                input_text.Color = color_B;
+                input_text.Color = selected_color;
                 input_text.StartFading(120, 255, CFadeAnimController.FadeType.BOUNCE, .2f);
 
                 m_GeneralText.Add(input_text);
@@ -367,7 +367,7 @@ namespace SOLVEBEX.GUI
                 Color screen_size_color = Color.White;
                 Color fullscreen_color = screen_size_color;
 
-                // The colors chosen here must match those in UpdateForVisiblity: white for the
+                // The colors chosen here must match those in UpdateForVisibility: white for the
                 // selected row and 0.6 of white for the other.
                 if (m_CurrentSelection == SelectedOption.FULLSCREEN)
                 {
@@ -412,7 +412,7 @@ namespace SOLVEBEX.GUI
         private void UpdateSettingsText()
         {
             // Index 1 is the value text; index 0 is the label. Both lists get their two entries
-            // only in UpdateForVisiblity, so this needs the screen to be visible first.
+            // only in UpdateForVisibility, so this needs the screen to be visible first.
             m_FullScreenText[1].Text = m_FullScreen.ToString().ToLower();
 
             if (m_AvailableScreenSizes.Count > m_CurrentListIndex)
@@ -457,7 +457,7 @@ namespace SOLVEBEX.GUI
                 graphics.ApplyChanges();
                 // The texts are rebuilt after ApplyChanges because their positions depend on the
                 // new window size.
-                UpdateForVisiblity();
+                UpdateForVisibility();
                 MadeChanges = true;
                 Game1.SaveGame();
             }

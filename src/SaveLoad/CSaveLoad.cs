@@ -81,10 +81,10 @@ namespace SOLVEBEX.SaveLoad
 
         public void UpdateGraphicsData()
         {
-            var g = Game1.Instance.GraphicsDeviceManager;
-            m_SaveData.m_Resolution.X = g.PreferredBackBufferWidth;
-            m_SaveData.m_Resolution.Y = g.PreferredBackBufferHeight;
-            m_SaveData.m_FullScreen = g.IsFullScreen;
+            var graphics = Game1.Instance.GraphicsDeviceManager;
+            m_SaveData.m_Resolution.X = graphics.PreferredBackBufferWidth;
+            m_SaveData.m_Resolution.Y = graphics.PreferredBackBufferHeight;
+            m_SaveData.m_FullScreen = graphics.IsFullScreen;
         }
 
         void SaveToDevice(IAsyncResult result)
@@ -104,8 +104,8 @@ namespace SOLVEBEX.SaveLoad
                 }
 
                 Stream file = container.CreateFile(SAVE_FILE_NAME);
-                XmlSerializer x = new XmlSerializer(typeof(CSaveData));
-                x.Serialize(file, m_SaveData);
+                XmlSerializer serializer = new XmlSerializer(typeof(CSaveData));
+                serializer.Serialize(file, m_SaveData);
                 file.Close();
                 container.Dispose();
 
@@ -144,7 +144,7 @@ namespace SOLVEBEX.SaveLoad
             if (container.FileExists(SAVE_FILE_NAME))
             {
                 Stream file = container.OpenFile(SAVE_FILE_NAME, FileMode.Open);
-                XmlSerializer x = new XmlSerializer(typeof(CSaveData));
+                XmlSerializer serializer = new XmlSerializer(typeof(CSaveData));
                 XmlReaderSettings settings = new XmlReaderSettings();
                 // DTDs and external entity resolution are turned off while reading the save file.
                 settings.DtdProcessing = DtdProcessing.Prohibit;
@@ -152,7 +152,7 @@ namespace SOLVEBEX.SaveLoad
                 try
                 {
                     // A successful read replaces all save data, including scores and screen settings.
-                    m_SaveData = (CSaveData)(x.Deserialize(XmlReader.Create(file, settings)));
+                    m_SaveData = (CSaveData)(serializer.Deserialize(XmlReader.Create(file, settings)));
                 }
                 catch (InvalidOperationException)
                 {
@@ -172,16 +172,16 @@ namespace SOLVEBEX.SaveLoad
 
         public void UpdateScoreData(string level_path, int score, float age)
         {
-            foreach (var s in m_SaveData.m_ScoreData)
+            foreach (var score_data in m_SaveData.m_ScoreData)
             {
-                if (s.m_LevelPath == level_path)
+                if (score_data.m_LevelPath == level_path)
                 {
                     // A higher score always wins; on an equal score, the larger age replaces the
                     // stored one.
-                    if (s.m_Score < score || (s.m_Score == score && age > s.m_Age))
+                    if (score_data.m_Score < score || (score_data.m_Score == score && age > score_data.m_Age))
                     {
-                        s.m_Score = score;
-                        s.m_Age = age;
+                        score_data.m_Score = score;
+                        score_data.m_Age = age;
                     }
                     return;
                 }
@@ -191,11 +191,11 @@ namespace SOLVEBEX.SaveLoad
 
         public CScoreData GetScoreDataForLevel(string level_path)
         {
-            foreach (var s in m_SaveData.m_ScoreData)
+            foreach (var score_data in m_SaveData.m_ScoreData)
             {
-                if (s.m_LevelPath == level_path)
+                if (score_data.m_LevelPath == level_path)
                 {
-                    return s;
+                    return score_data;
                 }
             }
             // An unknown level gets a fresh zero-score entry that is not added to the list.
