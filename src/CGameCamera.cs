@@ -30,9 +30,7 @@ namespace SOLVEBEX
 
         public string GetDebugString()
         {
-            string ret = "Camera Pos: " + m_Position.ToString() + " Zoom: " + m_Zoom.ToString();
-
-            return ret;
+            return "Camera Pos: " + m_Position.ToString() + " Zoom: " + m_Zoom.ToString();
         }
         /// <summary>
         /// Tracking starts at once; a null target leaves tracking set but Update then skips the

@@ -113,25 +113,25 @@ namespace SOLVEBEX
             // For example, a character at (100, 200) with width 20 and height 40 gives the
             // rectangle X=90, Y=160, W=20, H=40. The half width uses integer division, so an odd
             // width is off-center by one pixel.
-            get { return new Rectangle( (int)(m_Position.X - (int)m_Width / 2 ), (int)(m_Position.Y - (int)m_Height), m_Width, m_Height); }   
+            get { return new Rectangle( (int)(m_Position.X - m_Width / 2 ), (int)(m_Position.Y - m_Height), m_Width, m_Height); }   
         }
 
 
         public Rectangle CollisionRectangleSmall
         {
-            get { return new Rectangle((int)(m_Position.X - (int)m_WidthSmall / 2), (int)(m_Position.Y - (int)m_Height), m_WidthSmall, m_Height); }
+            get { return new Rectangle((int)(m_Position.X - m_WidthSmall / 2), (int)(m_Position.Y - m_Height), m_WidthSmall, m_Height); }
         }
 
         public Vector2 PositionForCollisionResolutionTest
         {
             // This is the mid-height point used to decide which side of the character an obstacle
             // lies on. With Y=200 and height 40, it is (X, 180).
-            get { return new Vector2( m_Position.X, m_Position.Y - (int)(m_Height / 2) ); }
+            get { return new Vector2( m_Position.X, m_Position.Y - m_Height / 2 ); }
         }
 
         public Vector2 PositionForDrawing
         {
-            get { return new Vector2( m_Position.X - (int)m_Width / 2, m_Position.Y - (int)m_Height ); }
+            get { return new Vector2( m_Position.X - m_Width / 2, m_Position.Y - m_Height ); }
         }
 
         public bool IsStandingOnAnEntity
@@ -443,7 +443,7 @@ namespace SOLVEBEX
                             // This test rectangle uses the wide width, despite its name, and is
                             // placed where the path would put the character. A block hit there
                             // takes over from the path, snapping the character to its top.
-                            player_small_rectangle = new Rectangle((int)(PositionX - (int)m_Width / 2), (int)(desired_y - m_Height), m_Width, m_Height);
+                            player_small_rectangle = new Rectangle((int)(PositionX - m_Width / 2), (int)(desired_y - m_Height), m_Width, m_Height);
 						}
 
 						// test to see if we have collided with any collision rectangles on the path we are on

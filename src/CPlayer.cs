@@ -235,7 +235,7 @@ namespace SOLVEBEX
             // a 100 px frame at health 0.37, new_height is 37 and the floor is 10. The source Y
             // moves down by 63, the source becomes 37 px tall, and the outline keeps 100 - 37 = 63
             // px.
-            float new_height = (float) source_rect.Height;
+            float new_height = source_rect.Height;
             // The figure never shrinks below a tenth of its height, even at zero health.
             float min_height = new_height / 10.0f;
 
@@ -753,11 +753,11 @@ namespace SOLVEBEX
                 // outline therefore spans from the full figure top down to where the shrunken
                 // figure begins, and the two stack without a gap.
                 sprite_batch.Draw(Game1.GetSpriteSheetTexture(RUNNING_MAN_SPRITESHEET), m_Position, damage_source, 
-                    color, 0.0f, new Vector2((float)(m_DamageAnimController.Source.Width / 2), (float)m_DamageAnimController.Source.Height), 1.0f, m_SpriteEffect, 0.0f);
+                    color, 0.0f, new Vector2(m_DamageAnimController.Source.Width / 2, m_DamageAnimController.Source.Height), 1.0f, m_SpriteEffect, 0.0f);
             }
 
             sprite_batch.Draw(Game1.GetSpriteSheetTexture(RUNNING_MAN_SPRITESHEET), m_Position, source, 
-                color, 0.0f, new Vector2( (float)(source.Width / 2), (float)source.Height), 1.0f, m_SpriteEffect, 0.0f);
+                color, 0.0f, new Vector2( source.Width / 2, source.Height), 1.0f, m_SpriteEffect, 0.0f);
             
             // The particle point is lifted by the shrunken height, so it sits on the top of the
             // visible figure.
@@ -782,7 +782,7 @@ namespace SOLVEBEX
             Vector2 pos = m_Position;
             // The trail entity is placed at the middle of the figure's height, while the player
             // position is at the feet.
-            pos.Y -= (float)source.Height / 2.0f;
+            pos.Y -= source.Height / 2.0f;
             EntityTypes.CPlayerTrail trail_type = new EntityTypes.CPlayerTrail( ref source, ref pos, m_SpriteEffect);
             Game1.Instance.CurrentLevel.EntityManager.AddEntity(trail_type);
         }

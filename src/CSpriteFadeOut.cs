@@ -85,7 +85,7 @@ namespace SOLVEBEX
             Viewport viewport = Game1.Instance.GraphicsDevice.Viewport;
             // Multiplying the colour by the alpha fraction gives premultiplied alpha, which is
             // what SpriteBatch blends by default.
-            Color temp = m_Color * ((float)CurAlpha / 255f);
+            Color temp = m_Color * (CurAlpha / 255f);
             // The frame is stretched over the whole viewport regardless of the sprite's position.
             spriteBatch.Draw(Texture, new Rectangle(0, 0, viewport.Width, viewport.Height), m_Frame, temp);
         }
@@ -150,7 +150,7 @@ namespace SOLVEBEX
                 // build up over short frames instead of being lost.
                 if (alpha_change != 0)
                 {
-                    float value = ((float)CurAlpha / 255f);
+                    float value = (CurAlpha / 255f);
                     Color updated = TintColor * value;
                     TintColor = updated;
                     m_TimeStartedFading = game_time.TotalGameTime.TotalSeconds;

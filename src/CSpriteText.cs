@@ -112,13 +112,13 @@ namespace SOLVEBEX
 		public bool Outlined		{ get { return m_Outlined; } set { m_Outlined = value; } }
 
 		// Color To Draw With
-		public Color Color			{ get { float alpha = (float)CurAlpha / 255.0f; Color return_col = m_Color * alpha; return return_col; } set { m_Color = value; } }
+		public Color Color			{ get { float alpha = CurAlpha / 255.0f; return m_Color * alpha; } set { m_Color = value; } }
 		/// <summary>
 		/// The setter halves the stored alpha and the getter multiplies by another 0.5, so a fully
 		/// opaque outline colour at full fade alpha draws at about a quarter opacity, e.g. 255
 		/// becomes 127 stored, then roughly 64.
 		/// </summary>
-		public Color OutlineColor	{ get { float alpha = (float)CurAlpha / 255.0f; Color return_col = m_OutlineColor * (0.5f * alpha); return return_col; } set { m_OutlineColor = value; m_OutlineColor.A /= 2; } }
+		public Color OutlineColor	{ get { float alpha = CurAlpha / 255.0f; return m_OutlineColor * (0.5f * alpha); } set { m_OutlineColor = value; m_OutlineColor.A /= 2; } }
 
 		// Position of this object
 		public Vector2 Position                 { get { return m_Position; } set { m_Position = value; } }

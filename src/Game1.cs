@@ -125,7 +125,7 @@ namespace SOLVEBEX
         }
         public Vector2 WindowDimensions
         {
-            get { return new Vector2((float)Window.ClientBounds.Width, (float)Window.ClientBounds.Height); }
+            get { return new Vector2(Window.ClientBounds.Width, Window.ClientBounds.Height); }
         }
         public SOLVEBEX.Input.CInputState CurrentInputState
         {

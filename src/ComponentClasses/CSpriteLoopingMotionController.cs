@@ -93,7 +93,7 @@ namespace SOLVEBEX.ComponentClasses
 
         double m_TransitionTime = 2.0;
         double m_AdjustedTransitionTime = 0.5;
-        double m_PauseTime = 0.20000000298023224;
+        double m_PauseTime = 0.2f;
 
         double m_SpeedAdjustMultiplierToTarget = 1.0;
         double m_SpeedAdjustMultiplierToStart = 1.0;

@@ -140,7 +140,7 @@ namespace SOLVEBEX.EntityTypes
             int num_timings = m_DisplayTiming.Count;
             if (num_timings > 0)
             {
-                m_TimeInCurrentDisplayPeriod += (double)game_time.ElapsedGameTime.TotalSeconds;
+                m_TimeInCurrentDisplayPeriod += game_time.ElapsedGameTime.TotalSeconds;
                 // Only one period advances per frame and the overshoot is dropped, so a long frame
                 // delays the pattern rather than skipping periods.
                 if (m_TimeInCurrentDisplayPeriod >= m_DisplayTiming[m_CurrentDisplayPeriod].m_DisplayPeriodInSeconds)
@@ -203,7 +203,7 @@ namespace SOLVEBEX.EntityTypes
                 {
                     // The wider faint line is drawn first so it shows as an outline around the
                     // 4-pixel core.
-                    Utils.DrawLine(sprite_batch, lines[i], lines[i + 1], (Color)underline_color, 6, 0);
+                    Utils.DrawLine(sprite_batch, lines[i], lines[i + 1], underline_color, 6, 0);
                     Utils.DrawLine(sprite_batch, lines[i], lines[i + 1], main_color, 4, 0);
                 }
             }

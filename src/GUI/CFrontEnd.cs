@@ -637,7 +637,7 @@ namespace SOLVEBEX.GUI
                 {
                     // Background tint follows the first text line's alpha. For example, alpha 51
                     // gives a 0.2 tint.
-                    float scalar = (float)m_Text[0].CurAlpha / 255.0f;
+                    float scalar = m_Text[0].CurAlpha / 255.0f;
                     tint_colour *= scalar;
                 }
                 

@@ -64,7 +64,7 @@ namespace SOLVEBEX.GUI
                 {
                     // Progress is a percentage of the dominant axis; for example an offset of 300
                     // with a max of 1200 gives 25.
-                    float cur_age = (((float)offset / (float)max_offset) * GUIConstants.MAX_AGE);
+                    float cur_age = ((offset / max_offset) * GUIConstants.MAX_AGE);
 
                     // is highest
                     if (cur_age > m_HighestPlayerAgeReached)
@@ -93,7 +93,7 @@ namespace SOLVEBEX.GUI
             {
                 retval += GUIConstants.AND;
 
-                float left = age - (float)whole_number;
+                float left = age - whole_number;
                 float cur_month = 0;
                 for (int i = 0; i <= 12; i++)
                 {

@@ -41,7 +41,7 @@ namespace SOLVEBEX.Particles
             RotationSpeed = rotationSpeed;
             TimeSinceStart = 0;
             // The starting rotation is random in [0, 2π).
-            Rotation = CParticleHelpers.RandomBetween(0, (float)Math.PI * 2);
+            Rotation = CParticleHelpers.RandomBetween(0, MathHelper.TwoPi);
         }
 
         public void Update(float dt)

@@ -76,7 +76,7 @@ namespace SOLVEBEX.SaveLoad
             // The flag is set before the selector starts, as its callback may run at once and
             // clear it.
             m_IsSaving = true;
-            StorageDevice.BeginShowSelector(new Microsoft.Xna.Framework.PlayerIndex(), new AsyncCallback(this.SaveToDevice), null);
+            StorageDevice.BeginShowSelector(Microsoft.Xna.Framework.PlayerIndex.One, new AsyncCallback(this.SaveToDevice), null);
         }
 
         public void UpdateGraphicsData()
@@ -123,7 +123,7 @@ namespace SOLVEBEX.SaveLoad
             {
                 m_IsLoading = true;
                 m_StorageDevice = null;
-                StorageDevice.BeginShowSelector(new Microsoft.Xna.Framework.PlayerIndex(), new AsyncCallback(this.LoadFromDevice), null);
+                StorageDevice.BeginShowSelector(Microsoft.Xna.Framework.PlayerIndex.One, new AsyncCallback(this.LoadFromDevice), null);
             }
         }
 
