@@ -10,7 +10,7 @@ namespace SOLVEBEX
     /// Position is the bottom-center of the character, so both collision rectangles extend up from
     /// the feet by m_Height and are centered horizontally on m_Position.X. The physics state lives
     /// in three parts: air or ground, the wall being slid on, and the moving entity being stood on
-    /// or overlapped. Index fields use -1 to mean "none".
+    /// or overlapped. Index fields use Constants.INVALID_INDEX to mean "none".
     /// </summary>
     class CGameCharacter
     {
@@ -429,7 +429,7 @@ namespace SOLVEBEX
 					else if (m_PathIndex != Constants.INVALID_INDEX)
 					{
 						// If the path no longer covers the character's X, desired_y keeps the
-						// current Y and desired_section stays -1. That value later signals that
+						// current Y and desired_section stays invalid. That value later signals that
 						// the character fell off the path's end.
 						float desired_y = PositionY;
 

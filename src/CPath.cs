@@ -34,7 +34,7 @@ namespace SOLVEBEX
 
         /// <summary>
         /// Either point order is accepted, so sections can run right to left. A shared end point
-        /// goes to the earlier section; returns -1 when x is off the path.
+        /// goes to the earlier section; returns Constants.INVALID_INDEX when x is off the path.
         /// </summary>
         public int GetSectionContainingX(float x)
         {

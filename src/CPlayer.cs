@@ -203,7 +203,7 @@ namespace SOLVEBEX
         {
             m_IsActive = true;
             m_Position = player_start;
-            // The -1 indices mean the player belongs to no collision rectangle or path until the
+            // The invalid indices mean the player belongs to no collision rectangle or path until the
             // base class finds one.
             m_CollisionRectangleIndex = Constants.INVALID_INDEX;
             m_PathIndex = Constants.INVALID_INDEX;
